@@ -1,0 +1,176 @@
+using System.Collections.Generic;
+using UnityEngine;
+using DigitalColoring;
+
+/// <summary>
+/// One album: the picture names and a TextureItem for each, shown in both the Main and the All
+/// scroll panels.
+/// </summary>
+public class Album
+{
+    public readonly AlbumCategory albumCategory;
+    public readonly string albumName;
+    public readonly string albumFolderName;
+    public Album(AlbumCategory albumCategory, string albumName, string albumFolderName)
+    {
+        this.albumCategory = albumCategory;
+        this.albumName = albumName;
+        this.albumFolderName = albumFolderName;
+
+        List_TextureInfoName = new List<string>();
+        Dict_TextureItem = new Dictionary<string, TextureItem>();
+    }
+
+    public VHScrollRect Main_Scroll_AlbumChildren { get; private set; }
+    public VHScrollRect All_Scroll_AlbumChildren { get; private set; }
+    public List<string> List_TextureInfoName { get; private set; }
+    public Dictionary<string, TextureItem> Dict_TextureItem { get; private set; }
+
+    public void SetPanel_Main_Scroll_AlbumChildren(VHScrollRect scroll_Children)
+    {
+        Main_Scroll_AlbumChildren = scroll_Children;
+    }
+
+    public void SetPanel_All_Scroll_AlbumChildren(VHScrollRect scroll_Children)
+    {
+        All_Scroll_AlbumChildren = scroll_Children;
+    }
+
+    bool isAlubmShow_Main;
+    bool isAlubmShow_All;
+    /// <summary>
+    /// Only sets the visibility flag; the items appear on the next drag event.
+    /// </summary>
+    public void AlbumShow(SelectionPanelEnum panelEnum)
+    {
+        if (panelEnum == SelectionPanelEnum.Main)
+        {
+            if (!isAlubmShow_Main)
+            {
+                isAlubmShow_Main = true;
+            }
+        }
+        if (panelEnum == SelectionPanelEnum.All)
+        {
+            if (!isAlubmShow_All)
+            {
+                isAlubmShow_All = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Hides every item on that panel. It runs only if the panel was shown, so repeated calls do
+    /// nothing.
+    /// </summary>
+    public void AlbumHide(SelectionPanelEnum panelEnum)
+    {
+        if (panelEnum == SelectionPanelEnum.Main)
+        {
+            if (isAlubmShow_Main)
+            {
+                foreach (var item in Dict_TextureItem.Values)
+                {
+                    item.TextureItemHide(panelEnum);
+                }
+                isAlubmShow_Main = false;
+            }
+        }
+        if (panelEnum == SelectionPanelEnum.All)
+        {
+            if (isAlubmShow_All)
+            {
+                foreach (var item in Dict_TextureItem.Values)
+                {
+                    item.TextureItemHide(panelEnum);
+                }
+                isAlubmShow_All = false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// ScrollView滑动图片的回调
+    /// </summary>
+    public void AlbumChildrenScrollDragEvent(SelectionPanelEnum panelEnum)
+    {
+        if (panelEnum == SelectionPanelEnum.Main)
+        {
+            if (!isAlubmShow_Main)
+            {
+                return;
+            }
+        }
+        if (panelEnum == SelectionPanelEnum.All)
+        {
+            if (!isAlubmShow_All)
+            {
+                return;
+            }
+        }
+
+        // An item counts as visible when either edge along the scroll axis lies inside the
+        // viewport. Because both edges are checked, an item that partly overlaps the view is still
+        // shown.
+        foreach (var item in Dict_TextureItem.Values)
+        {
+            var viewport = new RectTransform();
+            var localPos = Vector3.zero;
+            bool driection = false;
+            var t = Vector2.zero;
+            var a = 0f;
+            var b = 0f;
+            var c = 0f;
+            var d = 0f;
+            switch (panelEnum)
+            {
+                case SelectionPanelEnum.Main:
+                    viewport = Main_Scroll_AlbumChildren.viewport;
+                    localPos = item.main_Parent.TransformPoint(item.Main_LocalPosition);
+                    driection = Main_Scroll_AlbumChildren.horizontal;
+                    a = item.main_rectXMin;
+                    b = item.main_rectXMax;
+                    c = item.main_rectYMin;
+                    d = item.main_rectYMax;
+                    break;
+                case SelectionPanelEnum.All:
+                    viewport = All_Scroll_AlbumChildren.viewport;
+                    localPos = item.all_Parent.TransformPoint(item.All_LocalPosition);
+                    driection = All_Scroll_AlbumChildren.horizontal;
+                    a = item.all_rectXMin;
+                    b = item.all_rectXMax;
+                    c = item.all_rectYMin;
+                    d = item.all_rectYMax;
+                    break;
+            }
+
+            // The item's world point is used as the screen point, with a null camera as in a
+            // Screen Space Overlay canvas.
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(viewport, localPos, null, out t);
+            if (driection)
+            {
+                if ((t.x + a >= viewport.rect.xMin && t.x + a <= viewport.rect.xMax)
+                    || (t.x + b >= viewport.rect.xMin && t.x + b <= viewport.rect.xMax))
+                {
+                    item.TextureItemShow(panelEnum);
+                }
+                else
+                {
+                    item.TextureItemHide(panelEnum);
+                }
+            }
+            else
+            {
+                if ((t.y + c >= viewport.rect.yMin && t.y + c <= viewport.rect.yMax)
+                    || (t.y + d >= viewport.rect.yMin && t.y + d <= viewport.rect.yMax))
+                {
+                    item.TextureItemShow(panelEnum);
+                }
+                else
+                {
+                    item.TextureItemHide(panelEnum);
+                }
+            }
+        }
+    }
+}

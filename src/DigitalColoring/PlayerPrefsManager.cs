@@ -1,0 +1,86 @@
+using System;
+using UnityEngine;
+
+namespace DigitalColoring
+{
+    /// <summary>
+    /// Dates are stored as strings written with DateTime.ToString and read back with
+    /// Convert.ToDateTime, both in the current culture, so a change of locale between runs can make
+    /// the read throw.
+    /// </summary>
+    public class PlayerPrefsManager : BaseManager
+    {
+        private const string applicationFirstLaunchDateKey = "ApplicationFirstLaunchDate";
+        private const string lastClearCacheDateKey = "LastClearCacheDate";
+        private const string textureItemDateKey = "TextureItemDate_{0}";
+
+        public PlayerPrefsManager(GlobalControl globalControl) : base(globalControl)
+        {
+        }
+
+        public override void Awake()
+        {
+        }
+
+        public override void Start()
+        {
+        }
+
+        public override void Update()
+        {
+        }
+
+        /// <summary>
+        /// 获取程序第一次启动时间
+        /// </summary>
+        /// <returns></returns>
+        public DateTime GetApplicationFirstLaunchDate()
+        {
+            // The first call records the current time, so the "first launch" date is really the
+            // first time this method is called.
+            if (!PlayerPrefs.HasKey(applicationFirstLaunchDateKey))
+            {
+                PlayerPrefs.SetString(applicationFirstLaunchDateKey, DateTime.Now.ToString());
+            }
+            return Convert.ToDateTime(PlayerPrefs.GetString(applicationFirstLaunchDateKey));
+        }
+
+        /// <summary>
+        /// 获取上一次清除缓存日期
+        /// </summary>
+        /// <returns></returns>
+        public DateTime GetLastClearCacheDate()
+        {
+            if (!PlayerPrefs.HasKey(lastClearCacheDateKey))
+            {
+                // The default is yesterday, so on a fresh install any later server clear date
+                // clears the cache once.
+                PlayerPrefs.SetString(lastClearCacheDateKey, DateTime.Now.AddDays(-1).ToString());
+            }
+            return Convert.ToDateTime(PlayerPrefs.GetString(lastClearCacheDateKey));
+        }
+
+        public void SetLastClearCacheDate(DateTime dateTime)
+        {
+            PlayerPrefs.SetString(lastClearCacheDateKey, dateTime.ToString());
+        }
+
+        /// <summary>
+        /// 获取TextureItem的更新模型的日期，用于记录某个模型是否是一直解锁的
+        /// </summary>
+        /// <param name="textureInfoName"></param>
+        /// <returns></returns>
+        public DateTime GetTextureItemDate(string textureInfoName)
+        {
+            string textureItemDataStr = string.Format(textureItemDateKey, textureInfoName);
+            if (!PlayerPrefs.HasKey(textureItemDataStr))
+            {
+                // Like the launch date, this is set on the first query for the name, not when the
+                // item is created.
+                PlayerPrefs.SetString(textureItemDataStr, DateTime.Now.ToString());
+            }
+            return Convert.ToDateTime(PlayerPrefs.GetString(textureItemDataStr));
+        }
+
+    }
+}

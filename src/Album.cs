@@ -21,17 +21,17 @@ public class Album
         Dict_TextureItem = new Dictionary<string, TextureItem>();
     }
 
-    public VHScrollRect Main_Scroll_AlbumChildren { get; private set; }
-    public VHScrollRect All_Scroll_AlbumChildren { get; private set; }
+    public DigitalColoring.VHScrollRect Main_Scroll_AlbumChildren { get; private set; }
+    public DigitalColoring.VHScrollRect All_Scroll_AlbumChildren { get; private set; }
     public List<string> List_TextureInfoName { get; private set; }
     public Dictionary<string, TextureItem> Dict_TextureItem { get; private set; }
 
-    public void SetPanel_Main_Scroll_AlbumChildren(VHScrollRect scroll_Children)
+    public void SetPanel_Main_Scroll_AlbumChildren(DigitalColoring.VHScrollRect scroll_Children)
     {
         Main_Scroll_AlbumChildren = scroll_Children;
     }
 
-    public void SetPanel_All_Scroll_AlbumChildren(VHScrollRect scroll_Children)
+    public void SetPanel_All_Scroll_AlbumChildren(DigitalColoring.VHScrollRect scroll_Children)
     {
         All_Scroll_AlbumChildren = scroll_Children;
     }

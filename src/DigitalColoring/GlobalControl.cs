@@ -1,5 +1,3 @@
-using BestHTTP;
-using ChannelPlatform;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

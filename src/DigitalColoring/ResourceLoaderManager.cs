@@ -9,7 +9,6 @@ using UnityEngine.Networking;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Linq;
 using Unity.VectorGraphics;
-using TextureOptimization;
 namespace DigitalColoring
 {
     public class ResourceLoaderManager : BaseManager

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DigitalColoringGame;
 
 namespace DigitalColoring
 {

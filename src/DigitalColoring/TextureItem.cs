@@ -452,7 +452,7 @@ namespace DigitalColoring
                 }
                 if (this.historicalObject.IsColorful != this.isColorful)
                 {
-                    this.historicalObject.SetIsPureVector(this.isColorful);
+                    this.historicalObject.SetIsColorful(this.isColorful);
                 }
                 // Completed only when the stored text is exactly "100%".
                 this.isCompleted = this.historicalObject.ColoringProgress.Equals("100%");

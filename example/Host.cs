@@ -13,6 +13,7 @@ using UnityEngine.UI;
 // commands into the touches, clicks, key presses, ad rewards and dialog presses the player and Android would send.
 //   frames N | click PATH | drag PATH DX DY [STEPS] | tap X Y | pan X Y DX DY | pinch X Y D | back
 //   reward unlock|fake|prompt | dialog accept|cancel | print [PATH] | quit
+// A PATH names active objects from a root, "name[n]" being the n-th of that name: Canvas/a/b[2]/c.
 public static class Host
 {
     public static void Start()
@@ -163,9 +164,23 @@ public static class Host
         }
     }
 
-    private static GameObject Find(string path)
+    // A path of active objects from a root; "name[n]" is the n-th active child of that name, counted from 1.
+    public static GameObject Find(string path)
     {
-        GameObject go = GameObject.Find(path);
+        string[] names = path.Split('/');
+        GameObject go = GameObject.Find(names[0]);
+        for (int i = 1; go != null && i < names.Length; i++)
+        {
+            string name = names[i];
+            int n = 1, open = name.LastIndexOf('[');
+            if (open > 0 && name.EndsWith("]"))
+            {
+                n = int.Parse(name.Substring(open + 1, name.Length - open - 2));
+                name = name.Substring(0, open);
+            }
+            Transform[] matches = Enumerable.Range(0, go.transform.childCount).Select(go.transform.GetChild).Where(c => c.name == name && c.gameObject.activeSelf).ToArray();
+            go = matches.Length >= n ? matches[n - 1].gameObject : null;
+        }
         if (go == null) throw new ArgumentException("no active object " + path);
         return go;
     }

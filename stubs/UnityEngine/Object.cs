@@ -100,7 +100,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || field.IsInitOnly) continue;
+                    if (field.IsInitOnly) continue;
                     if (field.IsPublic || field.IsDefined(typeof(SerializeField))) yield return field;
                 }
             }
@@ -163,15 +163,9 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            string[] path = name.Split('/');
             foreach (GameObject root in Engine.roots.ToArray())
             {
-                GameObject found = root.FindActive(path[0]);
-                for (int i = 1; found != null && i < path.Length; i++)
-                {
-                    Transform child = found.transform.Find(path[i]);
-                    found = child != null && child.gameObject.activeSelf ? child.gameObject : null;
-                }
+                GameObject found = root.FindActive(name);
                 if (found != null) return found;
             }
             return null;

@@ -47,6 +47,7 @@ public class SubScroll : ScrollRect
     {
         if (!Application.isPlaying)
             return;
+        ScrollMoved();
     }
     public void Init(List<Sprite> sprites, int spacing, ScrollItem prefab_ScrollItem, float rightLimit)
     {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using DigitalColoring;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -64,6 +65,27 @@ public abstract class GameTest : IDisposable
     protected static string Tile(int row, int tile)
     {
         return Rows + "/item_AlbumObject(Clone)[" + row + "]/scroll_Children/viewport/content/item_Texture(Clone)[" + tile + "]";
+    }
+
+    // Whether the last object of the path is active itself; its parents must be.
+    protected static bool IsActive(string path)
+    {
+        int slash = path.LastIndexOf('/');
+        return Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1)).gameObject.activeSelf;
+    }
+
+    protected static int ActiveChildren(string path)
+    {
+        Transform t = Find(path).transform;
+        int count = 0;
+        for (int i = 0; i < t.childCount; i++) count += t.GetChild(i).gameObject.activeSelf ? 1 : 0;
+        return count;
+    }
+
+    // A saved work as GamePanel writes it, through the game's own HistoricalManager.
+    protected static void SaveWork(string album, string folder, string name, string progress, string time, params int[] parts)
+    {
+        GlobalControl.Instance.SaveHistoricalObject(name, "{\"AlbumName\":\"" + album + "\",\"TextureInfoName\":\"" + name + "\",\"TextureInfoFolderName\":\"" + folder + "\",\"ColoringProgress\":\"" + progress + "\",\"NumberOfPrompts\":3,\"StorageTime\":\"" + time + "\",\"List_HistoricalColoring\":[" + string.Join(",", parts) + "],\"IsPureVector\":false,\"IsColorful\":false}");
     }
 
     public void Dispose()

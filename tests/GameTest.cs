@@ -82,6 +82,15 @@ public abstract class GameTest : IDisposable
         return count;
     }
 
+    // The pixels of a raw image's texture that are not transparent.
+    protected static int Painted(string path)
+    {
+        var texture = (Texture2D)Find(path).GetComponent<RawImage>().texture;
+        int count = 0;
+        foreach (Color32 pixel in texture.GetPixels32()) count += pixel.a > 0 ? 1 : 0;
+        return count;
+    }
+
     // A saved work as GamePanel writes it, through the game's own HistoricalManager.
     protected static void SaveWork(string album, string folder, string name, string progress, string time, params int[] parts)
     {

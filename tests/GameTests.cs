@@ -160,4 +160,69 @@ public class GameTests : GameTest
         Run("frames 4");
         Assert.Equal(PixelsOf(0) + PixelsOf(1) + PixelsOf(2), Painted(replay));
     }
+
+    // J15: the Completed panel saves the picture as a PNG with a message, shares it, goes back, and its next-picture
+    // button opens the album's next unfinished, unlocked picture.
+    [Fact]
+    public void CompletedPanelButtons()
+    {
+        const string Completed = "Canvas/CompletedPanel(Clone)";
+        SaveWork("Animals", "animals", "cat", "100%", "2026-01-01 10:00:00", 0, 1, 2);
+        Start();
+        Run("frames 10", "click " + Tile(1, 1), "frames 20", "click " + Completed + "/btn_SaveAsPicture", "frames 3");
+        Assert.Equal("已保存到相册", TextOf(Completed + "/text_Message"));
+        Assert.Single(Directory.GetFiles(dataPath, "2*_*.png"));
+        Run("frames 40");
+        Assert.False(IsActive(Completed + "/text_Message"));
+        Run("click " + Completed + "/btn_Share", "frames 3");
+        Assert.True(File.Exists(Path.Combine(dataPath, "shareImage.png")));
+        Run("click " + Completed + "/btn_GoBack", "frames 10");
+        Assert.Equal(0, Find(Completed).GetComponent<CanvasGroup>().alpha);
+        Assert.True(Find(Selection).GetComponent<CanvasGroup>().blocksRaycasts);
+        Run("click " + Tile(1, 1), "frames 20", "click " + Completed + "/btn_NextPicture", "frames 30");
+        Assert.Equal(1, Find("Canvas/GamePanel(Clone)").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal("fox", GlobalControl.Instance.GetSelectedHistoricalObject().TextureInfoName);
+        Assert.Equal("0%", TextOf(Hud + "/img_ColoringProgressBg/text_ColoringProgress"));
+    }
+
+    // J19: entering a game asks the activity for a banner and an interstitial, leaving it removes the banner and
+    // shows the interstitial; on the first day no ad is asked for.
+    [Fact]
+    public void AdsAroundAGame()
+    {
+        MainManager.Instance.isFirstDate = true;
+        Run("click " + Tile(1, 1), "frames 10", "back", "frames 10");
+        Assert.DoesNotContain("Android:", Log);
+        MainManager.Instance.isFirstDate = false;
+        Run("click " + Tile(1, 1), "frames 10");
+        Assert.Contains("Android: currentActivity.AddBannerAds(1)\nAndroid: currentActivity.InitIntAds(1)", Log);
+        Run("back");
+        Assert.Contains("Android: currentActivity.DestoryAds(1)\nUmeng: Event ShowIntlAds DigitalColoring\nAndroid: currentActivity.ShowInt(1)", Log);
+    }
+
+    // J21: the help panel shows on the first game only, and a drag of more than a fifth of a page turns its page.
+    [Fact]
+    public void HelpOnTheFirstGameOnly()
+    {
+        Run("click " + Tile(1, 1), "frames 10");
+        Assert.True(IsActive(Hud + "/panel_Help"));
+        var help = Find(Hud + "/panel_Help/HelpScroll").GetComponent<HelpScroll>();
+        Run("drag " + Hud + "/panel_Help/HelpScroll -300 0", "frames 60");
+        Assert.Equal(1, help.CurrentPage);
+        Assert.Equal(0.5f, help.horizontalNormalizedPosition, 3);
+        Run("drag " + Hud + "/panel_Help/HelpScroll 100 0", "frames 60");
+        Assert.Equal(1, help.CurrentPage);
+        Start();
+        Run("click " + Tile(1, 1), "frames 10");
+        Assert.False(IsActive(Hud + "/panel_Help"));
+    }
+
+    // J22: quitting in the middle of a game saves it.
+    [Fact]
+    public void QuittingSavesTheGame()
+    {
+        Run("click " + Tile(1, 1), "frames 10", "tap 278 1198", "quit");
+        Assert.True(Engine.HasQuit);
+        Assert.Contains("\"ColoringProgress\":\"33%\"", File.ReadAllText(Directory.GetFiles(Path.Combine(dataPath, "Historical", "Json")).Single()));
+    }
 }

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DigitalColoring;
+using LitJson;
+using Unity.VectorGraphics;
+using UnityEngine;
+using Xunit;
+using Geometry = Unity.VectorGraphics.VectorUtils.Geometry;
+
+// The rules the jobs rest on, through the game's own classes.
+public class RuleTests
+{
+    private static string Part(string color, string family, int numberSize)
+    {
+        return "{\"X\":50,\"Y\":60,\"color\":\"" + color + "\",\"colorFamily\":\"" + family + "\",\"numberSize\":" + numberSize + ",\"XMin\":10,\"XMax\":90,\"YMin\":20,\"YMax\":300}";
+    }
+
+    private static Geometry Shape(Color32 color, bool filled = true)
+    {
+        return new Geometry { Fill = filled ? new SolidFill() : null, Color = color };
+    }
+
+    // Pure-vector parts: those without a number are dropped though their index stays the part id, colour ids follow
+    // the display colours' first appearance, and boxes turn from top-left into bottom-left coordinates.
+    [Fact]
+    public void VectorPartsTakeIdsAndColourIds()
+    {
+        string json = "[" + string.Join(",", Part("#0A0A0A", "#FF0000", 40), Part("#141414", "#00FF00", 0), Part("#1E1E1E", "#00FF00", 40), Part("#282828", "#FF0000", 40)) + "]";
+        var info = new TextureInfo("p", json, "<svg/>", null, true);
+        Assert.Equal(new[] { 0, 2, 3 }, info.PartsList.Select(p => p.PartId));
+        Assert.Equal(new[] { 1, 2, 1 }, info.PartsList.Select(p => p.ColorId));
+        Assert.Equal(new Vec2(10, 724), info.PartsList[0].PartStartPoint);
+        Assert.Equal(new Color32(30, 30, 30, 255), info.PartsList[1].ColorIndex);
+        Assert.True(info.ContainsPartId(3));
+        Assert.False(info.ContainsPartId(1));
+    }
+
+    // SVG shapes are matched to parts by colour: outlines keep theirs, a repeated fill colour is shifted to a key of
+    // its own, matched fills turn white, and the shapes go in groups of ten.
+    [Fact]
+    public void SvgShapesAreKeyedByColourAndGrouped()
+    {
+        string json = "[" + string.Join(",", Part("#0A0A0A", "#FF0000", 40), Part("#0B0A0A", "#FF0000", 40)) + "]";
+        var info = new TextureInfo("p", json, "<svg/>", null, true);
+        var shapes = new List<Geometry> { Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(0, 0, 0, 255), false) };
+        shapes.AddRange(Enumerable.Range(0, 20).Select(i => Shape(new Color32(0, 0, 0, 255))));
+        info.SetSVGGeometry(shapes);
+        Assert.Equal(0, info.PartsList[0].GeomIndex);
+        Assert.Equal(1, info.PartsList[1].GeomIndex);
+        Assert.Equal(new Color32(255, 255, 255, 255), (Color32)shapes[1].Color);
+        Assert.Equal(new Color32(0, 0, 0, 255), (Color32)shapes[2].Color);
+        Assert.Equal(new[] { 10, 10, 3 }, info.List_PureVectorGeometrys.Select(g => g.Count));
+        var raster = new TextureInfo();
+        raster.SetSVGGeometry(shapes);
+        Assert.Same(shapes, raster.SVGGeometry);
+    }
+
+    // A part's Base64 mask holds one bit a pixel, row by row from its start point, lowest bit first.
+    [Fact]
+    public void PartMaskBitsArePixels()
+    {
+        TextureInfo info = new JsonParserManager(null).ParseTextureInfo("{\"PartsList\":[{\"PartStartPoint\":{\"x\":100,\"y\":200},\"PartWidth\":3,\"PartHeight\":2,\"Base64Str\":\"JQ==\"}]}");
+        info.ParseParts();
+        Assert.Equal(new[] { new Vec2(100, 200), new Vec2(102, 200), new Vec2(102, 201) }, info.PartsList[0].PixelsVectors);
+        info.ClearParts();
+        Assert.Null(info.PartsList[0].PixelsVectors);
+        Assert.Throws<NullReferenceException>(() => info.ClearParts());
+    }
+
+    // Hints never go below zero; a saved work reads back with its private fields.
+    [Fact]
+    public void SavedWorkKeepsItsFields()
+    {
+        var work = new HistoricalObject("Animals", "cat", "animals", false, true);
+        work.SetNumberOfPrompts(-2);
+        work.List_HistoricalColoring.Add(4);
+        HistoricalObject read = new JsonParserManager(null).ParseHistoricalObject(JsonMapper.ToJson(work));
+        Assert.Equal(0, read.NumberOfPrompts);
+        Assert.True(read.IsColorful);
+        Assert.Equal(new[] { 4 }, read.List_HistoricalColoring);
+    }
+}

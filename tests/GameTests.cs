@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using DigitalColoring;
@@ -65,19 +66,29 @@ public class GameTests : GameTest
         Assert.Equal("100%", GlobalControl.Instance.GetSelectedHistoricalObject().ColoringProgress);
     }
 
-    // J10: a pure-vector picture is drawn by its SVG shapes: white areas, the selected colour's in grey, black
-    // outlines; a tap finds the part by the recolour map and fills its shape with the part's colour.
+    // J10: a pure-vector picture is drawn by its SVG shapes, ten to a mesh: white areas, the selected colour's in
+    // grey, black outlines. A tap finds the part by the recolour map, where a repeated fill colour has its shifted key,
+    // and fills its shape; the Completed panel replays the shapes' colours. star: colour 1 at (200, 824), (500, 824),
+    // colour 2 at (800, 824) and (200, 324), the repeated fill, colour 3 at (500, 324) and (800, 324).
     [Fact]
     public void PureVectorGame()
     {
+        const string meshes = "/container_MeshFilter_LineDraft/";
+        Func<string, string> colours = path => string.Join(" ", Find(path).GetComponent<MeshFilter>().mesh.colors.Select(c => c.ToString()));
         Run("click " + Tile(3, 1), "frames 10");
         Assert.False(IsActive(Board + "/rawImg_LineDraft"));
-        Mesh mesh = Find(Board + "/container_MeshFilter_LineDraft/meshFilter_LineDraft").GetComponent<MeshFilter>().mesh;
-        Assert.Equal("#646464FF #646464FF #FFFFFFFF #000000FF #000000FF #000000FF", string.Join(" ", mesh.colors.Select(c => c.ToString())));
-        Run("tap 778 1198");
-        Assert.Equal("#646464FF #FFC107FF #FFFFFFFF", string.Join(" ", mesh.colors.Take(3).Select(c => c.ToString())));
-        Assert.Equal(2, ActiveChildren(Labels));
-        Assert.Equal("33%", TextOf(Hud + "/img_ColoringProgressBg/text_ColoringProgress"));
+        Assert.Equal("#646464FF #646464FF #FFFFFFFF #FFFFFFFF #FFFFFFFF #FFFFFFFF #000000FF #000000FF #000000FF #000000FF", colours(Board + meshes + "meshFilter_LineDraft"));
+        Assert.Equal("#000000FF #000000FF", colours(Board + meshes + "meshFilter_LineDraft(Clone)"));
+        Run("tap 528 1272", "tap 228 1272", "tap 228 772");
+        Assert.Equal("#FFC107FF #FFC107FF #646464FF #4CAF50FF #FFFFFFFF", string.Join(" ", colours(Board + meshes + "meshFilter_LineDraft").Split(' ').Take(5)));
+        Assert.Equal(3, ActiveChildren(Labels));
+        Assert.Equal("50%", TextOf(Hud + "/img_ColoringProgressBg/text_ColoringProgress"));
+        Run("tap 828 1272", "tap 528 772", "tap 828 772");
+        while (GameObject.Find("CompletedPanel(Clone)") == null) Engine.RunFrames(1);
+        Run("frames 20");
+        string picture = "Canvas/CompletedPanel(Clone)/Picture" + meshes;
+        Assert.Equal("#FFC107FF #FFC107FF #4CAF50FF #4CAF50FF #29B6F6FF #29B6F6FF #000000FF", string.Join(" ", colours(picture + "meshFilter_LineDraft").Split(' ').Take(7)));
+        Assert.Equal("#000000FF #000000FF", colours(picture + "meshFilter_LineDraft(Clone)"));
     }
 
     // J11: two fingers spreading zoom the board, one finger pans it without colouring, and the HUD's board with the

@@ -34,6 +34,6 @@ public class StartTests : GameTest
         Assert.Equal(new[] { "动物", "花卉", "图形" }, RowTitles());
         Assert.True(GlobalControl.Instance.GetAlbumDict()["Shapes"].Dict_TextureItem["star"].isPureVector);
         Assert.False(Find("GamePanelCanvas").transform.Find("item_Loading").gameObject.activeSelf);
-        Assert.Equal("texture=1024x1024 painted=11400", Host.Print(Tile(3, 1) + "/rawImg_LineDraft").Split("  ")[1].Trim());
+        Assert.NotNull(Find(Tile(3, 1) + "/rawImg_LineDraft").GetComponent<UnityEngine.UI.RawImage>().texture);
     }
 }

@@ -68,7 +68,7 @@ namespace UnityEngine
             {
                 if (copy is Component c && !(c is Transform)) RemapReferences(c, map);
             }
-            Engine.roots.Add(clone.gameObject);
+            Engine.roots.Add(clone);
             if (parent != null) clone.transform.SetParent(parent, worldPositionStays);
             Engine.AwakeHierarchy(clone);
             return (T)map[original];
@@ -138,8 +138,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-
-        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return active; } }
 

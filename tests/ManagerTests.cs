@@ -127,4 +127,15 @@ public class ManagerTests : GameTest
         Assert.Contains("Android: currentActivity.showRewardVideo(1)", Log);
         Assert.False(IsActive(Selection + "/panel_Main/panel_SelectedHistorical"));
     }
+
+    // An older saved record's picture flags give way to the catalogue's, so the work is saved again as colourful.
+    [Fact]
+    public void SavedFlagsFollowTheCatalogue()
+    {
+        SaveWork("Flowers", "flowers", "rose", "0%", "2026-01-01 10:00:00");
+        Start();
+        Run("frames 10", "click " + Tile(2, 1), "frames 10", "tap 540 1128", "back", "frames 5");
+        string json = File.ReadAllText(Directory.GetFiles(Path.Combine(dataPath, "Historical", "Json")).Single());
+        Assert.Contains("\"IsPureVector\":false,\"IsColorful\":true", json);
+    }
 }

@@ -45,7 +45,10 @@ public class SelectionTests : GameTest
         Assert.Equal(0, pages.CurrentPage);
         Assert.Equal(0f, pages.horizontalNormalizedPosition, 3);
         Assert.Equal("album_flowers_off", Find(All + "/btn_Scroll/viewport/content/btn_SlideToAlbum(Clone)[2]").GetComponent<Image>().sprite.name);
+        // Thumbnails spawn on the page in view and on the next one, not on the page after it.
         Assert.Equal(5, ActiveChildren(All + "/scroll_AlbumParent/viewport/content/scroll_Children(Clone)[1]/viewport/content"));
+        Assert.Equal(1, ActiveChildren(All + "/scroll_AlbumParent/viewport/content/scroll_Children(Clone)[2]/viewport/content"));
+        Assert.Equal(0, ActiveChildren(All + "/scroll_AlbumParent/viewport/content/scroll_Children(Clone)[3]/viewport/content"));
         Run("drag " + All + "/scroll_AlbumParent -300 0", "frames 60");
         Assert.Equal(1, pages.CurrentPage);
         Assert.Equal(0.5f, pages.horizontalNormalizedPosition, 3);

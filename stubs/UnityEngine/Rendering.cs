@@ -25,11 +25,9 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction)
         {
             this.origin = origin;
-            this.direction = direction;
         }
 
         public Vector3 origin { get; private set; }
-        public Vector3 direction { get; private set; }
     }
 
     public struct RaycastHit

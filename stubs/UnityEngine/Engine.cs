@@ -14,7 +14,7 @@ namespace UnityEngine
     public static class Engine
     {
         // Where Resources.Load and SceneManager.LoadScene read from: the build output by default.
-        public static string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static readonly string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string ScenesFolder = Path.Combine(AppContext.BaseDirectory, "Scenes");
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
@@ -250,11 +250,11 @@ namespace UnityEngine
         public static float deltaTime { get { return 1f / 30f; } }
     }
 
-    // Set by the host.
+    // A phone's screen, upright.
     public static class Screen
     {
-        public static int width = 1080;
-        public static int height = 1920;
+        public static int width { get { return 1080; } }
+        public static int height { get { return 1920; } }
     }
 
     public enum KeyCode

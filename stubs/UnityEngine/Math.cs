@@ -81,11 +81,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.##}, {1:0.##}, {2:0.##})", x, y, z);
-        }
     }
 
     public struct Rect
@@ -109,7 +104,6 @@ namespace UnityEngine
 
         public Vector2 position
         {
-            get { return new Vector2(x, y); }
             set { x = value.x; y = value.y; }
         }
 

@@ -27,11 +27,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal MonoBehaviour owner;
@@ -42,15 +38,15 @@ namespace UnityEngine
         internal bool stopped;
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
+    public sealed class WaitForFixedUpdate
     {
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -60,28 +56,11 @@ namespace UnityEngine
         }
     }
 
-    // Done from the frame after it was started.
-    public class AsyncOperation : YieldInstruction
+    // A web request's operation (a WWW or a UnityWebRequest's): done from the frame after it was started.
+    public class AsyncOperation
     {
         private readonly int doneFrame = Engine.NextFrame();
 
         public bool isDone { get { return Engine.frameCount >= doneFrame; } }
-    }
-
-    // Runs as a nested IEnumerator: waits a frame at a time while keepWaiting.
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
     }
 }

@@ -40,9 +40,8 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : AsyncOperation
     {
-        private readonly int doneFrame = Engine.NextFrame();
         private readonly byte[] data;
 
         public WWW(string url)
@@ -52,10 +51,6 @@ namespace UnityEngine
         }
 
         public string error { get; private set; }
-
-        public bool isDone { get { return Engine.frameCount >= doneFrame; } }
-
-        public override bool keepWaiting { get { return !isDone; } }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }
 
@@ -69,10 +64,10 @@ namespace UnityEngine.Networking
     {
         private readonly string url;
 
-        private UnityWebRequest(string url, DownloadHandler downloadHandler)
+        private UnityWebRequest(string url)
         {
             this.url = url;
-            this.downloadHandler = downloadHandler;
+            downloadHandler = new DownloadHandler();
         }
 
         public DownloadHandler downloadHandler { get; private set; }
@@ -82,26 +77,17 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri)
         {
-            return new UnityWebRequest(uri, new DownloadHandler());
+            return new UnityWebRequest(uri);
         }
 
-        internal static UnityWebRequest GetTexture(string uri)
-        {
-            return new UnityWebRequest(uri, new DownloadHandlerTexture());
-        }
-
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation SendWebRequest()
         {
             downloadHandler.data = WebContent.Fetch(url, out string failure, out bool networkError);
             error = failure;
             isNetworkError = networkError;
             isHttpError = failure != null && !networkError;
-            return new UnityWebRequestAsyncOperation();
+            return new AsyncOperation();
         }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
     }
 
     public class DownloadHandler
@@ -111,7 +97,7 @@ namespace UnityEngine.Networking
         public string text { get { return Encoding.UTF8.GetString(data); } }
     }
 
-    public class DownloadHandlerTexture : DownloadHandler
+    public static class DownloadHandlerTexture
     {
         public static Texture2D GetContent(UnityWebRequest www)
         {
@@ -123,7 +109,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetTexture(string uri, bool nonReadable)
         {
-            return UnityWebRequest.GetTexture(uri);
+            return UnityWebRequest.Get(uri);
         }
     }
 }

@@ -105,16 +105,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public override bool Equals(object other)
-        {
-            return base.Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
     }
 
     public sealed class GameObject : Object

@@ -11,7 +11,7 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            return new Ray(new Vector3(position.x, position.y, -1000), new Vector3(0, 0, 1));
+            return new Ray(new Vector3(position.x, position.y, -1000));
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -22,7 +22,8 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Ray(Vector3 origin, Vector3 direction)
+        // Straight into the screen.
+        public Ray(Vector3 origin)
         {
             this.origin = origin;
         }

@@ -116,7 +116,6 @@ namespace UnityEngine
 
         public Vector3 anchoredPosition3D
         {
-            get { return new Vector3(anchoredPosition.x, anchoredPosition.y, storedLocalPosition.z); }
             set { anchoredPosition = value; storedLocalPosition.z = value.z; }
         }
 

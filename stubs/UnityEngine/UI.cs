@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's UI (not Unity itself): canvases, graphics, buttons, scroll views, layout groups,
 // events and pointer data, holding the state the game's scripts set and read.
-using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -144,13 +143,11 @@ namespace UnityEngine.UI
         }
     }
 
-    // Stand-in for Unity's layout groups: lines the active children up from the container's top-left corner with
-    // `spacing` between them, each at its own sizeDelta, and makes the container as long as the line (what a
+    // Stand-in for Unity's layout groups: lines the active children up from the container's top-left corner, each
+    // at its own sizeDelta, and makes the container as long as the line (what a
     // ContentSizeFitter beside the group does in Unity). The engine lays out once a frame, before LateUpdate.
     public abstract class HorizontalOrVerticalLayoutGroup : Behaviour
     {
-        public float spacing;
-
         internal abstract bool isHorizontal { get; }
 
         internal static void LayOut(GameObject go)
@@ -173,9 +170,8 @@ namespace UnityEngine.UI
                 child.anchoredPosition = isHorizontal
                     ? new Vector2(length + size.x * child.pivot.x, -size.y * (1 - child.pivot.y))
                     : new Vector2(size.x * child.pivot.x, -(length + size.y * (1 - child.pivot.y)));
-                length += (isHorizontal ? size.x : size.y) + spacing;
+                length += isHorizontal ? size.x : size.y;
             }
-            length = Math.Max(0, length - spacing);
             container.sizeDelta = isHorizontal ? new Vector2(length, container.sizeDelta.y) : new Vector2(container.sizeDelta.x, length);
         }
     }

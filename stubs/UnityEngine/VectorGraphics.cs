@@ -16,7 +16,6 @@ namespace Unity.VectorGraphics
 
     public class SolidFill : IFill
     {
-        public Color Color { get; set; }
     }
 
     public class Scene
@@ -40,9 +39,9 @@ namespace Unity.VectorGraphics
             {
                 if (!shapeElements.Contains(element.Name.LocalName)) continue;
                 string fill = (string)element.Attribute("fill") ?? "#000000";
-                SolidFill solid = fill == "none" ? null : new SolidFill { Color = ParseColor(fill) };
-                Color color = solid != null ? solid.Color : ParseColor((string)element.Attribute("stroke") ?? "#000000");
-                scene.shapes.Add(new VectorUtils.Geometry { Fill = solid, Color = color });
+                bool filled = fill != "none";
+                Color color = ParseColor(filled ? fill : (string)element.Attribute("stroke") ?? "#000000");
+                scene.shapes.Add(new VectorUtils.Geometry { Fill = filled ? new SolidFill() : null, Color = color });
             }
             return new SceneInfo { Scene = scene };
         }

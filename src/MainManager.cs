@@ -9,7 +9,7 @@ public class MainManager : MonoBehaviour
     public static MainManager Instance { get; private set; }
 
     /// <summary>
-    /// 第一天不显示广告
+    /// 第一天不显示广告：第一次启动的那一天
     /// </summary>
     public bool isFirstDate;
     public int bannerType;
@@ -20,6 +20,7 @@ public class MainManager : MonoBehaviour
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);
+        isFirstDate = new DigitalColoring.PlayerPrefsManager(null).GetApplicationFirstLaunchDate().Date == System.DateTime.Today;
     }
 
     /// <summary>

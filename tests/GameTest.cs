@@ -46,6 +46,13 @@ public abstract class GameTest : IDisposable
         Engine.RunFrames(10);
     }
 
+    // A launch on a day after the first launch's, when the ads are asked for.
+    protected void StartOnALaterDay()
+    {
+        PlayerPrefs.SetString("ApplicationFirstLaunchDate", DateTime.Today.AddDays(-1).ToString());
+        Start();
+    }
+
     protected void Run(params string[] commands)
     {
         foreach (string command in commands) Assert.Equal(string.Empty, Host.Execute(command));

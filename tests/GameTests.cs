@@ -113,6 +113,7 @@ public class GameTests : GameTest
     public void HintsAndTheirVideo()
     {
         string hint = "click " + Hud + "/btn_FindPart";
+        StartOnALaterDay();
         Run("click " + Tile(1, 1), "frames 10", "tap 278 1198", hint, "frames 40");
         Assert.Equal("2", TextOf(Hud + "/btn_FindPart/img_NumberOfPromptsBg/text_NumberOfPrompts"));
         Assert.Equal(1920 * 0.8f / 281, Find(Board).transform.localScale.x, 3);
@@ -196,16 +197,15 @@ public class GameTests : GameTest
         Assert.Equal("0%", TextOf(Hud + "/img_ColoringProgressBg/text_ColoringProgress"));
     }
 
-    // J19: entering a game asks the activity for a banner and an interstitial, leaving it removes the banner and
-    // shows the interstitial; on the first day no ad is asked for.
+    // J19: on the day of the first launch no ad is asked for; on a later day entering a game asks the activity for
+    // a banner and an interstitial, and leaving it removes the banner and shows the interstitial.
     [Fact]
     public void AdsAroundAGame()
     {
-        MainManager.Instance.isFirstDate = true;
         Run("click " + Tile(1, 1), "frames 10", "back", "frames 10");
         Assert.DoesNotContain("Android:", Log);
-        MainManager.Instance.isFirstDate = false;
-        Run("click " + Tile(1, 1), "frames 10");
+        StartOnALaterDay();
+        Run("frames 10", "click " + Tile(1, 1), "frames 10");
         Assert.Contains("Android: currentActivity.AddBannerAds(1)\nAndroid: currentActivity.InitIntAds(1)", Log);
         Run("back");
         Assert.Contains("Android: currentActivity.DestoryAds(1)\nUmeng: Event ShowIntlAds DigitalColoring\nAndroid: currentActivity.ShowInt(1)", Log);

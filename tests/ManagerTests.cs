@@ -119,7 +119,7 @@ public class ManagerTests : GameTest
     public void SavedWorkOfALockedPictureStaysLocked()
     {
         SaveWork("Animals", "animals", "dog", "33%", "2026-01-01 10:00:00", 0);
-        Start();
+        StartOnALaterDay();
         string work = Selection + "/panel_Main/scroll_HistoricalAlbum/viewport/content/item_Texture(Clone)";
         Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5");
         Assert.True(IsActive(work + "/LockButton"));

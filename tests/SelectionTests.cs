@@ -115,6 +115,7 @@ public class SelectionTests : GameTest
     public void LockedPictureUnlocksWithARewardedVideo()
     {
         string dog = Tile(1, 2), popupPath = Selection + "/ad_window";
+        StartOnALaterDay();
         var popup = Find(popupPath).GetComponent<WatchVideoPopup>();
         Run("click " + dog, "frames 5");
         Assert.True(popup.isShowing);
@@ -157,6 +158,7 @@ public class SelectionTests : GameTest
     [Fact]
     public void PixelArtButtonLoadsTheLibraryScene()
     {
+        StartOnALaterDay();
         Run("click " + Selection + "/panel_Main/btn_Container/btn_PixelArt", "frames 1");
         Assert.Equal("LibraryScene", SceneManager.GetActiveScene().name);
         Assert.True(GlobalControl.Instance == null);

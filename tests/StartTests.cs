@@ -22,6 +22,7 @@ public class StartTests : GameTest
         Transform all = Find(Selection).transform.Find("panel_All");
         Assert.Equal(2, all.Find("scroll_AlbumParent/viewport/content").childCount);
         Assert.Equal("花卉", all.Find("btn_Scroll/viewport/content").GetChild(1).Find("text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("btn_album_on", Find(Selection + "/panel_Main/btn_Container/btn_Album").GetComponent<UnityEngine.UI.Image>().sprite.name);
         AudioSource music = Find("AudioSourceGameObject").GetComponent<AudioSource>();
         Assert.True(music.isPlaying && music.loop);
         Assert.Equal("bgm-3", music.clip.name);

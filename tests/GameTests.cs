@@ -211,7 +211,8 @@ public class GameTests : GameTest
         Assert.Contains("Android: currentActivity.DestoryAds(1)\nUmeng: Event ShowIntlAds DigitalColoring\nAndroid: currentActivity.ShowInt(1)", Log);
     }
 
-    // J21: the help panel shows on the first game only, and a drag of more than a fifth of a page turns its page.
+    // J21: the help panel shows on the first game only, and a drag of more than a fifth of a page turns its page; its
+    // last page's button closes it, and the help button shows it again from the first page.
     [Fact]
     public void HelpOnTheFirstGameOnly()
     {
@@ -223,6 +224,12 @@ public class GameTests : GameTest
         Assert.Equal(0.5f, help.horizontalNormalizedPosition, 3);
         Run("drag " + Hud + "/panel_Help/HelpScroll 100 0", "frames 60");
         Assert.Equal(1, help.CurrentPage);
+        Run("click " + Hud + "/panel_Help/HelpScroll/viewport/content/page3/btn_Close");
+        Assert.False(IsActive(Hud + "/panel_Help"));
+        Run("click " + Hud + "/btn_Help");
+        Assert.True(IsActive(Hud + "/panel_Help"));
+        Assert.Equal(0, help.CurrentPage);
+        Assert.Equal(0f, help.horizontalNormalizedPosition, 3);
         Start();
         Run("click " + Tile(1, 1), "frames 10");
         Assert.False(IsActive(Hud + "/panel_Help"));

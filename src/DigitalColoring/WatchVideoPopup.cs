@@ -15,12 +15,6 @@ namespace DigitalColoring
         public Animator animator;
         public bool isShowing;
 
-        private void Awake()
-        {
-            transform.Find("btn_Close").GetComponent<Button>().onClick.AddListener(CloseButtonClick);
-            transform.Find("btn_Watch").GetComponent<Button>().onClick.AddListener(WatchVideo);
-        }
-
         /// <summary>
         /// 看视频(类型1：解锁图片)
         /// </summary>

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -87,10 +88,9 @@ namespace UnityEngine
         {
             foreach (FieldInfo field in SerializedFields(component.GetType()))
             {
-                if (field.GetValue(component) is Object value && map.TryGetValue(value, out Object copy))
-                {
-                    field.SetValue(component, copy);
-                }
+                object value = field.GetValue(component);
+                if (value is Object target && map.TryGetValue(target, out Object copy)) field.SetValue(component, copy);
+                if (value is PersistentCall[] calls) field.SetValue(component, Array.ConvertAll(calls, call => call.CopyFor(map)));
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's UI (not Unity itself): canvases, graphics, buttons, scroll views, layout groups,
 // events and pointer data, holding the state the game's scripts set and read.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -46,10 +47,13 @@ namespace UnityEngine.UI
 
     public class Button : Behaviour
     {
-        // Listeners added at run time stay with this button: a copy made by Instantiate starts with none.
+        // The On Click list that the editor stores (a layout's onClick=): a copy made by Instantiate calls the copy's
+        // objects. Listeners added at run time stay with this button: a copy starts with none.
+        [SerializeField]
+        internal PersistentCall[] persistentCalls = new PersistentCall[0];
         private ButtonClickedEvent clickedEvent;
 
-        public ButtonClickedEvent onClick { get { return clickedEvent ?? (clickedEvent = new ButtonClickedEvent()); } }
+        public ButtonClickedEvent onClick { get { return clickedEvent ?? (clickedEvent = new ButtonClickedEvent { persistentCalls = persistentCalls }); } }
 
         public class ButtonClickedEvent : UnityEvent
         {
@@ -191,8 +195,30 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    // One call of an On Click list: a public method of an object or of one of its components, with at most one
+    // bool, int or text argument.
+    internal sealed class PersistentCall
+    {
+        internal Object target;
+        internal string methodName;
+        internal object argument;
+
+        // The same call on the copy of its target, where Instantiate copied it.
+        internal PersistentCall CopyFor(Dictionary<Object, Object> copies)
+        {
+            return new PersistentCall { target = copies.TryGetValue(target, out Object copy) ? copy : target, methodName = methodName, argument = argument };
+        }
+
+        internal void Invoke()
+        {
+            Type[] types = argument == null ? Type.EmptyTypes : new[] { argument.GetType() };
+            target.GetType().GetMethod(methodName, types).Invoke(target, argument == null ? null : new[] { argument });
+        }
+    }
+
     public class UnityEvent
     {
+        internal PersistentCall[] persistentCalls = new PersistentCall[0];
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call)
@@ -205,8 +231,10 @@ namespace UnityEngine.Events
             listeners.Clear();
         }
 
+        // The stored calls first, then the listeners added at run time.
         public void Invoke()
         {
+            foreach (PersistentCall call in persistentCalls) call.Invoke();
             foreach (UnityAction listener in listeners.ToArray()) listener();
         }
     }

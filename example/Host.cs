@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using DigitalColoring;
 using TheNextFlow.UnityPlugins;
 using UnityEngine;
@@ -13,7 +14,8 @@ using UnityEngine.UI;
 // commands into the touches, clicks, key presses, ad rewards and dialog presses the player and Android would send.
 //   frames N | click PATH | drag PATH DX DY [STEPS] | tap X Y | pan X Y DX DY | pinch X Y D | back
 //   reward unlock|fake|prompt | dialog accept|cancel | print [PATH] | quit
-// A PATH names active objects from a root, "name[n]" being the n-th of that name: Canvas/a/b[2]/c.
+// A PATH names active objects from a root, "name[n]" being the n-th of that name: Canvas/a/b[2]/c; it may be
+// written in quotes when a name holds a space.
 public static class Host
 {
     public static void Start()
@@ -25,7 +27,7 @@ public static class Host
 
     public static string Execute(string line)
     {
-        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] words = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
         if (words.Length == 0) return string.Empty;
         float[] n = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0).ToArray();
         try
@@ -185,7 +187,7 @@ public static class Host
         return go;
     }
 
-    // The screen: each active object under the path, with what it shows.
+    // The screen: each active object under the path, with what it shows, and its scale and place where it is scaled.
     public static string Print(string path)
     {
         var text = new StringBuilder();
@@ -205,7 +207,8 @@ public static class Host
     {
         if (!t.gameObject.activeSelf) return;
         text.Append(new string(' ', depth * 2)).Append(t.name);
-        foreach (Component c in new Component[] { t.GetComponent<CanvasGroup>(), t.GetComponent<Text>(), t.GetComponent<Image>(), t.GetComponent<RawImage>(), t.GetComponent<Mask>(), t.GetComponent<MeshFilter>(), t.GetComponent<ParticleSystem>(), t.GetComponent<Animator>() })
+        if (t.localScale.x != 1) text.Append(string.Format(CultureInfo.InvariantCulture, "  scale={0:0.##} position={1}", t.localScale.x, ((RectTransform)t).anchoredPosition));
+        foreach (Component c in new Component[] { t.GetComponent<CanvasGroup>(), t.GetComponent<ScrollRect>(), t.GetComponent<Text>(), t.GetComponent<Image>(), t.GetComponent<RawImage>(), t.GetComponent<Mask>(), t.GetComponent<MeshFilter>(), t.GetComponent<ParticleSystem>(), t.GetComponent<Animator>() })
         {
             string shown = Describe(c);
             if (!string.IsNullOrEmpty(shown)) text.Append("  ").Append(shown);
@@ -216,6 +219,7 @@ public static class Host
 
     private static string Describe(Component c)
     {
+        if (c is ScrollRect scroll) return string.Format(CultureInfo.InvariantCulture, "scroll={0:0.##},{1:0.##}", scroll.horizontalNormalizedPosition, scroll.verticalNormalizedPosition);
         if (c is CanvasGroup group) return string.Format("alpha={0} input={1}", group.alpha, group.blocksRaycasts);
         if (c is Text label) return string.Format("\"{0}\"{1}", label.text, label.color != Color.white ? " " + label.color : "");
         if (c is Image image) return string.Format("sprite={0}{1}{2}", image.sprite != null ? image.sprite.name : "none", image.color != Color.white ? " color=" + image.color : "", image.fillAmount != 1 ? " fill=" + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) : "");

@@ -163,7 +163,7 @@ public class SelectionTests : GameTest
         Assert.Equal("LibraryScene", SceneManager.GetActiveScene().name);
         Assert.True(GlobalControl.Instance == null);
         Assert.True(MainManager.Instance != null);
-        Assert.Contains("Android: currentActivity.InitRewardVideo(1)\nAndroid: currentActivity.InitIntAds(1)", Log);
+        Assert.Contains("Android: currentActivity.InitIntAds(1)\nAndroid: currentActivity.InitRewardVideo(1)", Log);
         Assert.Contains("Android: currentActivity.DestoryAds(1)", Log);
     }
 }

@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         // Where Resources.Load and SceneManager.LoadScene read from: the build output by default.
         internal static readonly string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public static string ScenesFolder = Path.Combine(AppContext.BaseDirectory, "Scenes");
+        internal static readonly string ScenesFolder = Path.Combine(AppContext.BaseDirectory, "Scenes");
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();

@@ -90,9 +90,7 @@ namespace UnityEngine.UI
             get
             {
                 ContentBounds(out Rect view, out Rect bounds);
-                float hidden = bounds.width - view.width;
-                if (hidden <= 0) return view.xMin > bounds.xMin ? 1 : 0;
-                return (view.xMin - bounds.xMin) / hidden;
+                return Normalized(view.xMin, bounds.xMin, bounds.width - view.width);
             }
             set
             {
@@ -100,6 +98,22 @@ namespace UnityEngine.UI
                 float target = view.xMin - value * (bounds.width - view.width);
                 content.anchoredPosition = new Vector2(content.anchoredPosition.x + target - bounds.xMin, content.anchoredPosition.y);
             }
+        }
+
+        // Read by the host's screen print: 0 with the content's bottom at the view's, 1 with its top at the view's.
+        public float verticalNormalizedPosition
+        {
+            get
+            {
+                ContentBounds(out Rect view, out Rect bounds);
+                return Normalized(view.yMin, bounds.yMin, bounds.height - view.height);
+            }
+        }
+
+        private static float Normalized(float viewMin, float min, float hidden)
+        {
+            if (hidden <= 0) return viewMin > min ? 1 : 0;
+            return (viewMin - min) / hidden;
         }
 
         // The viewport's rect and the content's, both in the viewport's space.

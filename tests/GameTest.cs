@@ -104,12 +104,6 @@ public abstract class GameTest : IDisposable
         GlobalControl.Instance.SaveHistoricalObject(name, "{\"AlbumName\":\"" + album + "\",\"TextureInfoName\":\"" + name + "\",\"TextureInfoFolderName\":\"" + folder + "\",\"ColoringProgress\":\"" + progress + "\",\"NumberOfPrompts\":3,\"StorageTime\":\"" + time + "\",\"List_HistoricalColoring\":[" + string.Join(",", parts) + "],\"IsPureVector\":false,\"IsColorful\":false}");
     }
 
-    // For a test whose case is an exception that the game logs.
-    protected void DropLoggedException()
-    {
-        log.GetStringBuilder().Replace("Exception:", "Logged exception:");
-    }
-
     public void Dispose()
     {
         Console.SetOut(console);

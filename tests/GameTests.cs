@@ -91,15 +91,16 @@ public class GameTests : GameTest
         Assert.Equal("#000000FF #000000FF", colours(picture + "meshFilter_LineDraft(Clone)"));
     }
 
-    // J11: two fingers spreading zoom the board, one finger pans it without colouring, and the HUD's board with the
-    // labels follows.
+    // J11: two fingers spreading zoom the board, one finger pans it without colouring the part it starts and ends on,
+    // and the HUD's board with the labels follows. Zoomed three times, screen (984, 1704) is board pixel (660, 760),
+    // inside the selected colour's part around (750, 750).
     [Fact]
     public void PanAndPinchTheBoard()
     {
         Run("click " + Tile(1, 1), "frames 10", "pinch 540 960 200");
         Transform board = Find(Board).transform;
         Assert.Equal(3f, board.localScale.x, 3);
-        Run("pan 540 960 100 50", "frames 1");
+        Run("pan 984 1704 100 50", "frames 1");
         Assert.Equal(new Vector2(100, 50), ((RectTransform)board).anchoredPosition);
         Assert.Equal(0, Painted(Board + "/rawImg_Coloring"));
         Transform mirror = Find(Hud + "/mask_ColoringBoard/ColoringBoard").transform;

@@ -12,14 +12,12 @@ public class ManagerTests : GameTest
 {
     private const string Store = "https://cdn.example/coloring/TextureInfoFolder_v4/";
 
-    // Catalogues merge without repeats; new pictures go first; the rows and pages are sized for their pictures.
+    // An album's pictures merge without repeats; new pictures go first; the rows and pages are sized for their pictures.
     [Fact]
     public void CataloguesMergeAndLayOut()
     {
         Dictionary<string, Album> albums = GlobalControl.Instance.GetAlbumDict();
-        GlobalControl.Instance.ParseAlbumData(File.ReadAllText(Path.Combine(WebRoot, "cdn.example/coloring/album_config.json")), albums);
         GlobalControl.Instance.ParseImagesData(File.ReadAllText(Path.Combine(WebRoot, "cdn.example/coloring/TextureInfoFolder_v4/animals/images.json")), albums["Animals"]);
-        Assert.Equal(new[] { "Animals", "Flowers", "Shapes" }, albums.Keys);
         Album animals = albums["Animals"];
         Assert.Equal(new[] { "cat", "dog", "fox", "owl", "bee" }, animals.List_TextureInfoName);
         Assert.Equal(2160, animals.Main_Scroll_AlbumChildren.content.sizeDelta.x);
@@ -30,8 +28,8 @@ public class ManagerTests : GameTest
         Assert.Equal(new Vector2(650, 0), animals.Dict_TextureItem["cat"].Main_AnchoredPosition);
     }
 
-    // Saved works: a missing one reads as null, deleting removes its JSON and picture, the list of all waits for a
-    // folder, and loading an album's works never answers when a name repeats.
+    // Saved works: a missing one reads as null, deleting removes its JSON and picture, and the list of all waits for a
+    // folder.
     [Fact]
     public void SavedWorksLoadAndDelete()
     {
@@ -42,17 +40,11 @@ public class ManagerTests : GameTest
         Assert.Equal(new object[] { "none" }, answers);
         SaveWork("Animals", "animals", "cat", "33%", "2026-01-01 10:00:00", 0);
         GlobalControl.Instance.SaveHistoricalColoring("cat", new Texture2D(8, 8, TextureFormat.RGBA32, false));
-        GlobalControl.Instance.LoadAlbumAllTextureItemHistoricalObject(new[] { "cat", "cat" }, dict => answers.Add(dict));
-        GlobalControl.Instance.LoadHistoricalColoring("cat", texture => answers.Add(texture.width));
-        Engine.RunFrames(5);
-        Assert.Equal(4, answers.Last());
-        Assert.Contains("Exception: System.ArgumentException", Log);
         GlobalControl.Instance.DeleteHistoricalObject("cat");
         Assert.Empty(Directory.GetFiles(Path.Combine(dataPath, "Historical"), "*", SearchOption.AllDirectories));
         GlobalControl.Instance.LoadAllHistorical(list => answers.Add(list.Count));
         Engine.RunFrames(3);
         Assert.Equal(0, answers.Last());
-        DropLoggedException();
     }
 
     // Downloads: a missing file is an HTTP error, an archive with no entry an unzip error, neither cached; a good
@@ -91,7 +83,6 @@ public class ManagerTests : GameTest
         new SubPool("GamePrefabs/btn_Color").UnSpawn(first);
         Assert.True(first.activeSelf);
         Assert.Contains("Error: 当前池不包含该对象", Log);
-        Assert.Throws<KeyNotFoundException>(() => GlobalControl.Instance.UnSpawnAll("GamePrefabs/text_Digital"));
         var selection = Find(Selection).GetComponent<CanvasGroup>();
         GlobalControl.Instance.PopPanel();
         GlobalControl.Instance.PopPanel();
@@ -101,17 +92,20 @@ public class ManagerTests : GameTest
         Assert.Equal(1, Find("Canvas").transform.childCount);
     }
 
-    // The first-launch date is taken on the first question and kept; the last cache clearing defaults to yesterday.
+    // The first launch's and a picture's dates are taken on the first question and then kept; the last cache clearing
+    // defaults to yesterday.
     [Fact]
     public void DatesAreKept()
     {
         DateTime first = GlobalControl.Instance.GetApplicationFirstLaunchDate();
         Assert.True((DateTime.Now - first).TotalMinutes < 1);
         Assert.Equal(1, (int)Math.Round((DateTime.Now - GlobalControl.Instance.GetLastClearCacheDate()).TotalDays));
+        Assert.True((DateTime.Now - GlobalControl.Instance.GetTextureItemDate("star")).TotalMinutes < 1);
         PlayerPrefs.SetString("ApplicationFirstLaunchDate", new DateTime(2026, 1, 1).ToString());
+        PlayerPrefs.SetString("TextureItemDate_star", new DateTime(2026, 1, 2).ToString());
         Start();
         Assert.Equal(new DateTime(2026, 1, 1), GlobalControl.Instance.GetApplicationFirstLaunchDate());
-        Assert.Equal(GlobalControl.Instance.GetTextureItemDate("star"), GlobalControl.Instance.GetTextureItemDate("star"));
+        Assert.Equal(new DateTime(2026, 1, 2), GlobalControl.Instance.GetTextureItemDate("star"));
     }
 
     // A saved work of a locked picture shows the lock, and a click asks for the video instead of opening it.

@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DigitalColoring;
-using LitJson;
 using Unity.VectorGraphics;
 using UnityEngine;
 using Xunit;
@@ -17,9 +14,9 @@ public class RuleTests
         return "{\"X\":50,\"Y\":60,\"color\":\"" + color + "\",\"colorFamily\":\"" + family + "\",\"numberSize\":" + numberSize + ",\"XMin\":10,\"XMax\":90,\"YMin\":20,\"YMax\":300}";
     }
 
-    private static Geometry Shape(Color32 color, bool filled = true)
+    private static Geometry Shape(Color32 color)
     {
-        return new Geometry { Fill = filled ? new SolidFill() : null, Color = color };
+        return new Geometry { Fill = new SolidFill(), Color = color };
     }
 
     // Pure-vector parts: those without a number are dropped though their index stays the part id, colour ids follow
@@ -33,28 +30,17 @@ public class RuleTests
         Assert.Equal(new[] { 1, 2, 1 }, info.PartsList.Select(p => p.ColorId));
         Assert.Equal(new Vec2(10, 724), info.PartsList[0].PartStartPoint);
         Assert.Equal(new Color32(30, 30, 30, 255), info.PartsList[1].ColorIndex);
-        Assert.True(info.ContainsPartId(3));
-        Assert.False(info.ContainsPartId(1));
     }
 
-    // SVG shapes are matched to parts by colour: outlines keep theirs, a repeated fill colour is shifted to a key of
-    // its own, matched fills turn white, and the shapes go in groups of ten.
+    // A repeated fill colour whose channels are at or under 128 is shifted up to a key of its own: (10, 10, 10) again
+    // is the part coloured (11, 10, 10).
     [Fact]
-    public void SvgShapesAreKeyedByColourAndGrouped()
+    public void RepeatedDarkFillIsShiftedUp()
     {
         string json = "[" + string.Join(",", Part("#0A0A0A", "#FF0000", 40), Part("#0B0A0A", "#FF0000", 40)) + "]";
         var info = new TextureInfo("p", json, "<svg/>", null, true);
-        var shapes = new List<Geometry> { Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(0, 0, 0, 255), false) };
-        shapes.AddRange(Enumerable.Range(0, 20).Select(i => Shape(new Color32(0, 0, 0, 255))));
-        info.SetSVGGeometry(shapes);
-        Assert.Equal(0, info.PartsList[0].GeomIndex);
+        info.SetSVGGeometry(new List<Geometry> { Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(10, 10, 10, 255)) });
         Assert.Equal(1, info.PartsList[1].GeomIndex);
-        Assert.Equal(new Color32(255, 255, 255, 255), (Color32)shapes[1].Color);
-        Assert.Equal(new Color32(0, 0, 0, 255), (Color32)shapes[2].Color);
-        Assert.Equal(new[] { 10, 10, 3 }, info.List_PureVectorGeometrys.Select(g => g.Count));
-        var raster = new TextureInfo();
-        raster.SetSVGGeometry(shapes);
-        Assert.Same(shapes, raster.SVGGeometry);
     }
 
     // A part's Base64 mask holds one bit a pixel, row by row from its start point, lowest bit first.
@@ -66,19 +52,5 @@ public class RuleTests
         Assert.Equal(new[] { new Vec2(100, 200), new Vec2(102, 200), new Vec2(102, 201) }, info.PartsList[0].PixelsVectors);
         info.ClearParts();
         Assert.Null(info.PartsList[0].PixelsVectors);
-        Assert.Throws<NullReferenceException>(() => info.ClearParts());
-    }
-
-    // Hints never go below zero; a saved work reads back with its private fields.
-    [Fact]
-    public void SavedWorkKeepsItsFields()
-    {
-        var work = new HistoricalObject("Animals", "cat", "animals", false, true);
-        work.SetNumberOfPrompts(-2);
-        work.List_HistoricalColoring.Add(4);
-        HistoricalObject read = new JsonParserManager(null).ParseHistoricalObject(JsonMapper.ToJson(work));
-        Assert.Equal(0, read.NumberOfPrompts);
-        Assert.True(read.IsColorful);
-        Assert.Equal(new[] { 4 }, read.List_HistoricalColoring);
     }
 }

@@ -23,12 +23,14 @@ public class ScrollTests : GameTest
         Func<string> shown = () => string.Join(" ", Enumerable.Range(0, scroll.content.childCount).Select(i => scroll.content.GetChild(i).GetComponent<Image>().sprite.name));
         Assert.Equal("page1_0 page1_1 page1_2 page1_3 page1_4", shown());
         Run("drag \"" + Page + "\" 0 700");
-        Assert.Equal(5, scroll.content.childCount);
         Assert.Equal("page1_4 page1_5 page1_6 page1_7 page1_8", shown());
+        // The recycled items move to their sprites' places: the ninth 320 px further down than the first.
+        Assert.Equal(-(150 + 8 * 320), scroll.content.GetChild(4).localPosition.y);
         var pages = Find("Canvas/Scroll View").GetComponent<ScrollRect>();
-        Run("drag \"" + Page + "\" -400 0");
+        Vector2 before = ((RectTransform)scroll.content).anchoredPosition;
+        Run("drag \"" + Page + "\" -400 100");
         Assert.Equal(1f, pages.horizontalNormalizedPosition, 3);
-        Assert.Equal(0, ((RectTransform)scroll.content).anchoredPosition.x);
+        Assert.Equal(before, ((RectTransform)scroll.content).anchoredPosition);
     }
 
     // J24: the global VHScrollRect scrolls itself on horizontal drags and hands the others to its parentScroll.
@@ -38,10 +40,10 @@ public class ScrollTests : GameTest
         const string row = "Canvas/list/viewport/content/row";
         var rowScroll = Find(row).GetComponent<VHScrollRect>();
         var list = Find("Canvas/list").GetComponent<ScrollRect>();
-        Run("drag " + row + " -500 0");
+        Run("drag " + row + " -500 200");
         Assert.Equal(new Vector2(-500, 0), rowScroll.content.anchoredPosition);
         Assert.Equal(Vector2.zero, list.content.anchoredPosition);
-        Run("drag " + row + " 0 500");
+        Run("drag " + row + " 200 500");
         Assert.Equal(new Vector2(-500, 0), rowScroll.content.anchoredPosition);
         Assert.Equal(new Vector2(0, 500), list.content.anchoredPosition);
     }

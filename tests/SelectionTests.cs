@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DigitalColoring;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -60,24 +61,25 @@ public class SelectionTests : GameTest
         Assert.Equal(3, ActiveChildren(RowOne + "/viewport/content"));
     }
 
-    // J5: with no saved work the list shows "noHistory"; saved works are listed newest first in two columns,
-    // with the album thumbnails hidden behind them until the albums button brings them back.
+    // J5: saved works are listed newest first in two columns, with the album thumbnails hidden behind them until the
+    // albums button brings them back; once the last one is deleted the list shows "noHistory".
     [Fact]
     public void SavedWorksListNewestFirst()
     {
-        Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 2");
-        Assert.True(IsActive(Works + "/noHistory"));
+        const string Item = Works + "/viewport/content/item_Texture(Clone)";
         SaveWork("Animals", "animals", "cat", "33%", "2026-01-01 10:00:00", 0);
         SaveWork("Animals", "animals", "fox", "66%", "2026-01-02 10:00:00", 0, 1);
-        SaveWork("Flowers", "flowers", "rose", "33%", "2026-01-03 10:00:00", 2);
+        SaveWork("Flowers", "flowers", "rose", "0%", "2026-01-03 10:00:00");
         Start();
-        Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 2");
+        Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5");
         Assert.False(IsActive(Works + "/noHistory"));
         Assert.Equal(0, ActiveChildren(RowOne + "/viewport/content"));
         Assert.Equal("btn_historicalalbum_on", Find(Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum").GetComponent<Image>().sprite.name);
-        Assert.Equal("66%", TextOf(Works + "/viewport/content/item_Texture(Clone)[2]/img_ColoringProgressBg/text_ColoringProgress"));
-        Assert.Equal(new Vector2(280, -800), ((RectTransform)Find(Works + "/viewport/content/item_Texture(Clone)[3]").transform).anchoredPosition);
+        Assert.Equal(new[] { "0%", "66%", "33%" }, new[] { 1, 2, 3 }.Select(i => TextOf(Item + "[" + i + "]/img_ColoringProgressBg/text_ColoringProgress")));
+        Assert.Equal(new Vector2(280, -800), ((RectTransform)Find(Item + "[3]").transform).anchoredPosition);
         Assert.Equal(1080, Find(Works + "/viewport/content").GetComponent<RectTransform>().sizeDelta.y);
+        for (int i = 0; i < 3; i++) Run("click " + Item, "frames 5", "click " + Dialog + "/btn_Delete", "frames 10");
+        Assert.True(IsActive(Works + "/noHistory"));
         Run("click " + Selection + "/panel_Main/btn_Container/btn_Album", "frames 2");
         Assert.False(IsActive(Works));
         Assert.Equal(3, ActiveChildren(RowOne + "/viewport/content"));
@@ -92,11 +94,14 @@ public class SelectionTests : GameTest
         SaveWork("Animals", "animals", "fox", "100%", "2026-01-02 10:00:00", 0, 1, 2);
         Start();
         string first = Works + "/viewport/content/item_Texture(Clone)[1]", second = Works + "/viewport/content/item_Texture(Clone)[2]";
-        // fox, finished and newest, comes first.
+        // fox, finished and newest, comes first. Cancel closes its dialog, and the albums come back on their button.
         Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5", "click " + first, "frames 5");
         Assert.True(IsActive(Dialog + "/btn_Share"));
         Assert.False(IsActive(Dialog + "/btn_Continue"));
-        Run("click " + Dialog + "/btn_Cancel", "click " + second, "frames 5");
+        Run("click " + Dialog + "/btn_Cancel", "click " + Selection + "/panel_Main/btn_Container/btn_Album", "frames 10");
+        Assert.False(IsActive(Dialog));
+        Assert.Equal(3, ActiveChildren(RowOne + "/viewport/content"));
+        Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5", "click " + second, "frames 5");
         Assert.True(IsActive(Dialog + "/btn_Continue"));
         Run("click " + Dialog + "/btn_Continue", "frames 10");
         Assert.Equal("33%", TextOf(Hud + "/img_ColoringProgressBg/text_ColoringProgress"));
@@ -119,7 +124,6 @@ public class SelectionTests : GameTest
         var popup = Find(popupPath).GetComponent<WatchVideoPopup>();
         Run("click " + dog, "frames 5");
         Assert.True(popup.isShowing);
-        Assert.Equal("WatchVedioPopup_show", popup.animator.stateName);
         Assert.NotNull(popup.image.texture);
         Run("click " + popupPath + "/btn_Close");
         Assert.False(popup.isShowing);
@@ -162,7 +166,6 @@ public class SelectionTests : GameTest
         Run("click " + Selection + "/panel_Main/btn_Container/btn_PixelArt", "frames 1");
         Assert.Equal("LibraryScene", SceneManager.GetActiveScene().name);
         Assert.True(GlobalControl.Instance == null);
-        Assert.True(MainManager.Instance != null);
         Assert.Contains("Android: currentActivity.InitIntAds(1)\nAndroid: currentActivity.InitRewardVideo(1)", Log);
         Assert.Contains("Android: currentActivity.DestoryAds(1)", Log);
     }

@@ -162,8 +162,8 @@ namespace UnityEngine.UI
     }
 
     // Stand-in for Unity's layout groups: lines the active children up from the container's top-left corner, each
-    // at its own sizeDelta, and makes the container as long as the line (what a
-    // ContentSizeFitter beside the group does in Unity). The engine lays out once a frame, before LateUpdate.
+    // at its own sizeDelta, and makes the container as long as the line (what a ContentSizeFitter beside the group
+    // does in Unity). The engine lays out once a frame, before LateUpdate.
     public abstract class HorizontalOrVerticalLayoutGroup : Behaviour
     {
         internal abstract bool isHorizontal { get; }

@@ -36,7 +36,7 @@ public class AppTests : GameTest
         File.WriteAllText(marker, string.Empty);
         Start();
         Assert.True(File.Exists(marker));
-        PlayerPrefs.SetString("LastClearCacheDate", new DateTime(2019, 12, 31).ToString());
+        PlayerPrefs.SetString("LastClearCacheDate", new DateTime(2019, 12, 31).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Start();
         Assert.False(File.Exists(marker));
         Assert.Equal(new DateTime(2020, 1, 1), GlobalControl.Instance.GetLastClearCacheDate());

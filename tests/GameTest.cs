@@ -49,7 +49,7 @@ public abstract class GameTest : IDisposable
     // A launch on a day after the first launch's, when the ads are asked for.
     protected void StartOnALaterDay()
     {
-        PlayerPrefs.SetString("ApplicationFirstLaunchDate", DateTime.Today.AddDays(-1).ToString());
+        PlayerPrefs.SetString("ApplicationFirstLaunchDate", DateTime.Today.AddDays(-1).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Start();
     }
 

@@ -27,10 +27,15 @@ public class GameTests : GameTest
 
     // J8: the colour buttons come in ascending order with the smallest selected and its parts hinted in grey; a tap
     // on another colour's part does nothing; a tap on a part colours it, takes its label, counts down and shows the
-    // progress; when the colour is done its button goes and the next colour is selected.
+    // progress; when the colour is done its button goes and the next colour is selected. A failed download of the
+    // picture's data takes the loading screen away.
     [Fact]
     public void PlainRasterGame()
     {
+        Environment.SetEnvironmentVariable("UNITY_WEB_ROOT", null);
+        Run("click " + Tile(1, 1), "frames 10");
+        Assert.False(Find("GamePanelCanvas").transform.Find("item_Loading").gameObject.activeSelf);
+        Environment.SetEnvironmentVariable("UNITY_WEB_ROOT", WebRoot);
         Run("click " + Tile(1, 1), "frames 10");
         Assert.Equal(new[] { "1", "2" }, ButtonIds());
         Assert.Equal(1.3f, Find(Buttons + "/btn_Color(Clone)[1]").transform.localScale.x, 3);
@@ -175,7 +180,7 @@ public class GameTests : GameTest
     }
 
     // J15: the Completed panel saves the picture as a PNG with a message, shares it, goes back, and its next-picture
-    // button opens the album's next unfinished, unlocked picture.
+    // button opens the album's next unfinished, unlocked picture, or goes back when the album is gone.
     [Fact]
     public void CompletedPanelButtons()
     {
@@ -196,6 +201,11 @@ public class GameTests : GameTest
         Assert.Equal(1, Find("Canvas/GamePanel(Clone)").GetComponent<CanvasGroup>().alpha);
         Assert.Equal("fox", GlobalControl.Instance.GetSelectedHistoricalObject().TextureInfoName);
         Assert.Equal("0%", TextOf(Hud + "/img_ColoringProgressBg/text_ColoringProgress"));
+        SaveWork("Gone", "animals", "owl", "100%", "2099-01-01 10:00:00", 0, 1, 2);
+        Run("back", "frames 10", "click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5", "click " + Selection + "/panel_Main/scroll_HistoricalAlbum/viewport/content/item_Texture(Clone)[1]", "frames 5");
+        Run("click " + Selection + "/panel_Main/panel_SelectedHistorical/btn_Share", "frames 20", "click " + Completed + "/btn_NextPicture", "frames 5");
+        Assert.Equal(0, Find(Completed).GetComponent<CanvasGroup>().alpha);
+        Assert.True(Find(Selection).GetComponent<CanvasGroup>().blocksRaycasts);
     }
 
     // J19: on the day of the first launch no ad is asked for; on a later day entering a game asks the activity for

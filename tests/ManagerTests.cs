@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -92,8 +93,8 @@ public class ManagerTests : GameTest
         Assert.Equal(1, Find("Canvas").transform.childCount);
     }
 
-    // The first launch's and a picture's dates are taken on the first question and then kept; the last cache clearing
-    // defaults to yesterday.
+    // The first launch's and a picture's dates are taken on the first question and then kept, also across a change of
+    // the device's language; the last cache clearing defaults to yesterday.
     [Fact]
     public void DatesAreKept()
     {
@@ -101,11 +102,23 @@ public class ManagerTests : GameTest
         Assert.True((DateTime.Now - first).TotalMinutes < 1);
         Assert.Equal(1, (int)Math.Round((DateTime.Now - GlobalControl.Instance.GetLastClearCacheDate()).TotalDays));
         Assert.True((DateTime.Now - GlobalControl.Instance.GetTextureItemDate("star")).TotalMinutes < 1);
-        PlayerPrefs.SetString("ApplicationFirstLaunchDate", new DateTime(2026, 1, 1).ToString());
-        PlayerPrefs.SetString("TextureItemDate_star", new DateTime(2026, 1, 2).ToString());
+        PlayerPrefs.SetString("ApplicationFirstLaunchDate", new DateTime(2026, 1, 1).ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("TextureItemDate_star", new DateTime(2026, 1, 2).ToString(CultureInfo.InvariantCulture));
         Start();
         Assert.Equal(new DateTime(2026, 1, 1), GlobalControl.Instance.GetApplicationFirstLaunchDate());
         Assert.Equal(new DateTime(2026, 1, 2), GlobalControl.Instance.GetTextureItemDate("star"));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        DateTime elk = GlobalControl.Instance.GetTextureItemDate("elk");
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(elk, GlobalControl.Instance.GetTextureItemDate("elk"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // A saved work of a locked picture shows the lock, and a click asks for the video instead of opening it.

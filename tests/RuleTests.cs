@@ -33,14 +33,15 @@ public class RuleTests
     }
 
     // A repeated fill colour whose channels are at or under 128 is shifted up to a key of its own: (10, 10, 10) again
-    // is the part coloured (11, 10, 10).
+    // is the part coloured (11, 10, 10), and a shape that really is (11, 10, 10) then goes on to (12, 10, 10).
     [Fact]
     public void RepeatedDarkFillIsShiftedUp()
     {
-        string json = "[" + string.Join(",", Part("#0A0A0A", "#FF0000", 40), Part("#0B0A0A", "#FF0000", 40)) + "]";
+        string json = "[" + string.Join(",", Part("#0A0A0A", "#FF0000", 40), Part("#0B0A0A", "#FF0000", 40), Part("#0C0A0A", "#FF0000", 40)) + "]";
         var info = new TextureInfo("p", json, "<svg/>", null, true);
-        info.SetSVGGeometry(new List<Geometry> { Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(10, 10, 10, 255)) });
+        info.SetSVGGeometry(new List<Geometry> { Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(10, 10, 10, 255)), Shape(new Color32(11, 10, 10, 255)) });
         Assert.Equal(1, info.PartsList[1].GeomIndex);
+        Assert.Equal(2, info.PartsList[2].GeomIndex);
     }
 
     // A part's Base64 mask holds one bit a pixel, row by row from its start point, lowest bit first.

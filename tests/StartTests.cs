@@ -28,7 +28,7 @@ public class StartTests : GameTest
         Assert.Equal("bgm-3", music.clip.name);
     }
 
-    // J2: the server's catalogue adds its album's row and images, and the loading screen goes.
+    // J2: the server's catalogue adds its album's row and images, and the loading screen goes, also when it fails.
     [Fact]
     public void ServerCatalogueIsMerged()
     {
@@ -36,5 +36,9 @@ public class StartTests : GameTest
         Assert.True(GlobalControl.Instance.GetAlbumDict()["Shapes"].Dict_TextureItem["star"].isPureVector);
         Assert.False(Find("GamePanelCanvas").transform.Find("item_Loading").gameObject.activeSelf);
         Assert.NotNull(Find(Tile(3, 1) + "/rawImg_LineDraft").GetComponent<UnityEngine.UI.RawImage>().texture);
+        System.Environment.SetEnvironmentVariable("UNITY_WEB_ROOT", null);
+        Start();
+        Assert.Equal(new[] { "动物", "花卉" }, RowTitles());
+        Assert.False(Find("GamePanelCanvas").transform.Find("item_Loading").gameObject.activeSelf);
     }
 }

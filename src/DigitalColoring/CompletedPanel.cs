@@ -412,8 +412,8 @@ namespace DigitalColoring
 
             string folder = Application.persistentDataPath;
             DateTime currentDateTime = DateTime.Now;
-            // Date and time parts are joined without zero padding.
-            string filename = currentDateTime.Year.ToString() + currentDateTime.Month.ToString() + currentDateTime.Day.ToString() + "_" + currentDateTime.Hour.ToString() + currentDateTime.Minute.ToString() + currentDateTime.Second.ToString();
+            // The parts are zero padded, so saves in different seconds get different names.
+            string filename = currentDateTime.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture);
             string fullName = Path.Combine(Application.persistentDataPath, filename + ".png");
             bool isError;
             try
@@ -495,6 +495,7 @@ namespace DigitalColoring
             //获取选择的album中的所有图片
             bool isSelectedAlbumExists = dict_Album.TryGetValue(selected_HistoricalObject.AlbumName, out Album selectedAlbum);
             if (isSelectedAlbumExists == false) {
+                canvasGroup.blocksRaycasts = true;
                 GoBack();
                 return;
             }

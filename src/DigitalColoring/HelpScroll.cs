@@ -57,7 +57,7 @@ namespace DigitalColoring
             base.LateUpdate();
             if (isSlide)
             {
-                float target = CurrentPage * 1f / (content.childCount - 1);
+                float target = CurrentPage == 0 ? 0 : CurrentPage * 1f / (content.childCount - 1);
                 horizontalNormalizedPosition = Mathf.Lerp(horizontalNormalizedPosition, target, 0.1f);
                 if (Mathf.Abs(horizontalNormalizedPosition - target) < 1f / (content.childCount - 1) / 10f)
                 {

@@ -211,7 +211,7 @@ namespace DigitalColoring
         {
             // Converts the path to 32 lowercase hex characters, two per hash byte, which are used
             // as the file name.
-            MD5 md5 = MD5.Create();
+            using MD5 md5 = MD5.Create();
             byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(fullName));
             StringBuilder sb = new StringBuilder();
             foreach (byte b in buffer)

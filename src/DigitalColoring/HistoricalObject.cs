@@ -81,9 +81,9 @@ namespace DigitalColoring
         /// </summary>
         public void UpdateStorageTime()
         {
-            // Uses the local time in the current culture's format, so the text varies with device
-            // settings.
-            StorageTime = System.DateTime.Now.ToString();
+            // Uses the local time in the invariant culture's format, so the text reads back the
+            // same whatever the device settings.
+            StorageTime = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// 设置是否是矢量图

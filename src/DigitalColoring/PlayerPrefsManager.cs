@@ -1,12 +1,13 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace DigitalColoring
 {
     /// <summary>
     /// Dates are stored as strings written with DateTime.ToString and read back with
-    /// Convert.ToDateTime, both in the current culture, so a change of locale between runs can make
-    /// the read throw.
+    /// Convert.ToDateTime, both in the invariant culture, so a change of locale between runs reads
+    /// the same date.
     /// </summary>
     public class PlayerPrefsManager : BaseManager
     {
@@ -40,9 +41,9 @@ namespace DigitalColoring
             // first time this method is called.
             if (!PlayerPrefs.HasKey(applicationFirstLaunchDateKey))
             {
-                PlayerPrefs.SetString(applicationFirstLaunchDateKey, DateTime.Now.ToString());
+                PlayerPrefs.SetString(applicationFirstLaunchDateKey, DateTime.Now.ToString(CultureInfo.InvariantCulture));
             }
-            return Convert.ToDateTime(PlayerPrefs.GetString(applicationFirstLaunchDateKey));
+            return Convert.ToDateTime(PlayerPrefs.GetString(applicationFirstLaunchDateKey), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -55,14 +56,14 @@ namespace DigitalColoring
             {
                 // The default is yesterday, so on a fresh install any later server clear date
                 // clears the cache once.
-                PlayerPrefs.SetString(lastClearCacheDateKey, DateTime.Now.AddDays(-1).ToString());
+                PlayerPrefs.SetString(lastClearCacheDateKey, DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
             }
-            return Convert.ToDateTime(PlayerPrefs.GetString(lastClearCacheDateKey));
+            return Convert.ToDateTime(PlayerPrefs.GetString(lastClearCacheDateKey), CultureInfo.InvariantCulture);
         }
 
         public void SetLastClearCacheDate(DateTime dateTime)
         {
-            PlayerPrefs.SetString(lastClearCacheDateKey, dateTime.ToString());
+            PlayerPrefs.SetString(lastClearCacheDateKey, dateTime.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -77,9 +78,9 @@ namespace DigitalColoring
             {
                 // Like the launch date, this is set on the first query for the name, not when the
                 // item is created.
-                PlayerPrefs.SetString(textureItemDataStr, DateTime.Now.ToString());
+                PlayerPrefs.SetString(textureItemDataStr, DateTime.Now.ToString(CultureInfo.InvariantCulture));
             }
-            return Convert.ToDateTime(PlayerPrefs.GetString(textureItemDataStr));
+            return Convert.ToDateTime(PlayerPrefs.GetString(textureItemDataStr), CultureInfo.InvariantCulture);
         }
 
     }

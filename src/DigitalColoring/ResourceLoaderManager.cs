@@ -51,9 +51,8 @@ namespace DigitalColoring
             yield return www.SendWebRequest();
             if (www.isHttpError || www.isNetworkError)
             {
-                //这里是通过调用内部的C#方法去重新载入资源来达到重新下载的目的
-                //注意在重载入方法的末尾return，防止重载入协程未结束前又开启协程到这里，导致了重载入方法的重复调用
-                yield return LoadServerAlbumDataIEnumerator(path, callBack);
+                //下载失败时把错误交给回调
+                callBack(www.error, null);
                 yield break;
             }
             // The first callback argument is the error slot; it is always null here because
@@ -81,9 +80,8 @@ namespace DigitalColoring
             yield return www.SendWebRequest();
             if (www.isHttpError || www.isNetworkError)
             {
-                //这里是通过调用内部的C#方法去重新载入资源来达到重新下载的目的
-                //注意在重载入方法的末尾return，防止重载入协程未结束前又开启协程到这里，导致了重载入方法的重复调用
-                yield return LoadServerTextureItemIEnumerator(path, album, callBack);
+                //下载失败时把错误交给回调
+                callBack(www.error, null, album);
                 yield break;
             }
             callBack(null, www.downloadHandler.text,album);
@@ -585,7 +583,7 @@ namespace DigitalColoring
         /// <returns></returns>
         private string GetMd5String(string fullName)
         {
-            MD5 mD5 = MD5.Create();
+            using MD5 mD5 = MD5.Create();
 
             byte[] buffer = mD5.ComputeHash(Encoding.UTF8.GetBytes(fullName));
             StringBuilder md5Info = new StringBuilder();

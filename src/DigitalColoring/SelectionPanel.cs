@@ -257,10 +257,12 @@ namespace DigitalColoring
 
         private void LoadServerAlbumDataCallBack(string error,string albumData)
         {
-            // On error the server catalogue is ignored, and only the built-in albums stay listed.
+            // On error the server catalogue is ignored, the loading overlay is hidden, and only the
+            // built-in albums stay listed.
             if (string.IsNullOrEmpty(error)==false)
             {
                 Debug.LogError(error);
+                globalControl.GetLoadingItem().HideLoading();
                 return;
             }
             globalControl.ParseAlbumData(albumData, dict_Album);
@@ -277,10 +279,11 @@ namespace DigitalColoring
             if (string.IsNullOrEmpty(error) == false)
             {
                 Debug.LogError(error);
+                globalControl.GetLoadingItem().HideLoading();
                 return;
             }
             globalControl.ParseImagesData(imagesData, album);
-            // The loading overlay is hidden after a successful image parse for any album.
+            // The loading overlay is hidden after the first answer for any album, parsed or failed.
             globalControl.GetLoadingItem().HideLoading();
         }
 
@@ -445,7 +448,7 @@ namespace DigitalColoring
             // cannot be parsed, and that stops the whole list from being built.
             historicalObjects.Sort(
                 delegate (HistoricalObject left,HistoricalObject right) {
-                    return DateTime.Compare(DateTime.Parse(right.StorageTime),DateTime.Parse(left.StorageTime));
+                    return DateTime.Compare(DateTime.Parse(right.StorageTime, System.Globalization.CultureInfo.InvariantCulture),DateTime.Parse(left.StorageTime, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 );
             int index = 0;

@@ -34,7 +34,9 @@ namespace DigitalColoring
             GameObject go = null;
 
             // A copy counts as free exactly when it is inactive, so anything that deactivates a
-            // spawned copy elsewhere makes it available for reuse while still in use.
+            // spawned copy elsewhere makes it available for reuse while still in use. Copies
+            // destroyed elsewhere are dropped first.
+            objectsList.RemoveAll(one => one == null);
             foreach (var one in objectsList)
             {
                 if (!one.activeSelf)
@@ -70,6 +72,7 @@ namespace DigitalColoring
 
         public void UnSpawnAll()
         {
+            objectsList.RemoveAll(one => one == null);
             foreach (var one in objectsList)
             {
                 if (!one.activeSelf)

@@ -164,9 +164,13 @@ namespace DigitalColoring
                         // becomes (11, 10, 10).
                         var colorCover = (Color32)item.Color;
                         var colorIsContained = colorCover;
-                        // tempColorDict is looked up by the shape's current colour. If that colour
-                        // was itself produced by an earlier shift and never seen as a base colour,
-                        // this lookup throws.
+                        // tempColorDict is looked up by the shape's current colour. A colour that
+                        // was itself produced by an earlier shift and never seen as a base colour
+                        // starts a list of its own, and is shifted on from there.
+                        if (!tempColorDict.ContainsKey(item.Color))
+                        {
+                            tempColorDict.Add(item.Color, new List<Color>() { item.Color });
+                        }
                         int colorsIndex = tempColorDict[item.Color].Count;
                         while (trueColorDict.ContainsKey(colorIsContained))
                         {

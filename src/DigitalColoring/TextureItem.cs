@@ -648,10 +648,14 @@ namespace DigitalColoring
                             if (!string.IsNullOrEmpty(error))
                             {
                                 Debug.LogError(error);
+                                GlobalControl.Instance.GetLoadingItem().HideLoading();
                                 return;
                             }
                             if (this.textureItemGameObject == null)
+                            {
+                                GlobalControl.Instance.GetLoadingItem().HideLoading();
                                 return;
+                            }
                             this.textureInfo = GlobalControl.Instance.ParseTextureInfo(textureinfoJson);
                             playGame(this.textureInfo, this.historicalObject, (Texture2D)this.textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture);
                             this.historicalObject = null;
@@ -666,10 +670,14 @@ namespace DigitalColoring
                             if (!string.IsNullOrEmpty(error))
                             {
                                 Debug.LogError(error);
+                                GlobalControl.Instance.GetLoadingItem().HideLoading();
                                 return;
                             }
                             if (this.textureItemGameObject == null)
+                            {
+                                GlobalControl.Instance.GetLoadingItem().HideLoading();
                                 return;
+                            }
                             this.textureInfo = GlobalControl.Instance.ParseTextureInfo(json);
                             this.textureInfo.SetColorfulPng(colorfulPng);
                             this.textureInfo.SetIsColorful(true);
@@ -691,10 +699,14 @@ namespace DigitalColoring
                         if (!string.IsNullOrEmpty(error))
                         {
                             Debug.LogError(this.textureInfoName + "," + error);
+                            GlobalControl.Instance.GetLoadingItem().HideLoading();
                             return;
                         }
                         if (this.textureItemGameObject == null)
+                        {
+                            GlobalControl.Instance.GetLoadingItem().HideLoading();
                             return;
+                        }
                         this.textureInfo = new TextureInfo(this.textureInfoName, json, svgtext, recolorPng, true);
                         playGame(this.textureInfo, this.historicalObject, (Texture2D)this.textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture);
                         this.historicalObject = null;

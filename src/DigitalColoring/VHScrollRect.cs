@@ -106,7 +106,7 @@ namespace DigitalColoring
                         {
                             // Target position is page / (pages - 1). Example: 5 pages, page 2
                             // gives 0.5.
-                            float factor = this.CurrentPage * 1f / (content.childCount - 1) * 1f;
+                            float factor = this.CurrentPage == 0 ? 0 : this.CurrentPage * 1f / (content.childCount - 1) * 1f;
                             // Eases 10 % of the remaining gap each frame, so the slide speed
                             // depends on frame rate.
                             this.horizontalNormalizedPosition = Mathf.Lerp(this.horizontalNormalizedPosition, factor, 0.1f);
@@ -185,7 +185,7 @@ namespace DigitalColoring
                 this.isSlide = true;
             else
             {
-                float factor = this.CurrentPage * 1f / (content.childCount - 1) * 1f;
+                float factor = this.CurrentPage == 0 ? 0 : this.CurrentPage * 1f / (content.childCount - 1) * 1f;
                 this.horizontalNormalizedPosition = factor;
                 this.btnScroll.horizontalNormalizedPosition = this.horizontalNormalizedPosition;
                 this.isSlide = false;

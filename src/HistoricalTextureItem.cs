@@ -204,9 +204,9 @@ public class HistoricalTextureItem : BaseTextureItem
                         return;
                     }
                     textureInfo = GlobalControl.Instance.ParseTextureInfo(textureinfoJson);
-                    // The textures are read when the download finishes. If the item was hidden in
-                    // the meantime, textureItemGameObject is null.
-                    historicalTextureItemClick(textureInfo, historicalObject, (Texture2D)textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture, (Texture2D)textureItemGameObject.transform.Find("rawImg_HistoricalColoring").GetComponent<RawImage>().texture);
+                    // The textures read at the click are used, as the item may have been hidden
+                    // in the meantime.
+                    historicalTextureItemClick(textureInfo, historicalObject, lineDraftTex2D, coloringTex2D);
                 });
             }
             else
@@ -223,7 +223,7 @@ public class HistoricalTextureItem : BaseTextureItem
                     textureInfo = GlobalControl.Instance.ParseTextureInfo(json);
                     textureInfo.SetColorfulPng(colorfulPng);
                     textureInfo.SetIsColorful(true);
-                    historicalTextureItemClick(textureInfo, historicalObject, (Texture2D)textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture, (Texture2D)textureItemGameObject.transform.Find("rawImg_HistoricalColoring").GetComponent<RawImage>().texture);
+                    historicalTextureItemClick(textureInfo, historicalObject, lineDraftTex2D, coloringTex2D);
                 });
             }
         }
@@ -242,7 +242,7 @@ public class HistoricalTextureItem : BaseTextureItem
                 // Vector pictures are built straight from json, SVG and recolor data instead of
                 // going through ParseTextureInfo.
                 textureInfo = new TextureInfo(historicalObject.TextureInfoName, json, svgtext, recolorPng, true);
-                historicalTextureItemClick(textureInfo, historicalObject, (Texture2D)textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture, (Texture2D)textureItemGameObject.transform.Find("rawImg_HistoricalColoring").GetComponent<RawImage>().texture);
+                historicalTextureItemClick(textureInfo, historicalObject, lineDraftTex2D, coloringTex2D);
             });
         }
     }

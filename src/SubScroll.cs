@@ -59,8 +59,8 @@ public class SubScroll : ScrollRect
         itemSize = prefab_ScrollItem.GetComponent<RectTransform>().sizeDelta;
         displayRange = new Vector2(0, rightLimit);
         // Slot count comes from screen width: a 1080 px screen and 300 px items give 3 + 2 = 5
-        // slots.
-        itemNum = (int)(Screen.width / itemSize.x) + 2;
+        // slots, but never more slots than sprites.
+        itemNum = Mathf.Min((int)(Screen.width / itemSize.x) + 2, imageNum);
         if (this.horizontal)
         {
             content.sizeDelta = new Vector2(itemSize.x * imageNum + spacing * (imageNum - 1), itemSize.y);
@@ -114,24 +114,24 @@ public class SubScroll : ScrollRect
         }
         else
         {
-            // leftestIndex + 3 is taken as the last item shown; this keeps the next index,
-            // leftestIndex + 4, inside sprites.
-            if (leftestIndex + 3 >= imageNum - 1)
+            // leftestIndex + itemNum - 1 is the last item shown; this keeps the next index,
+            // leftestIndex + itemNum, inside sprites.
+            if (leftestIndex + itemNum - 1 >= imageNum - 1)
                 return;
             if (this.horizontal)
             {
-                if (content.localPosition.x + GetItemPos(leftestIndex + 3).x + itemSize.x / 2 < displayRange.y)
+                if (content.localPosition.x + GetItemPos(leftestIndex + itemNum - 1).x + itemSize.x / 2 < displayRange.y)
                 {
                     leftestIndex++;
-                    SetItemIndex(content.GetChild(0).GetComponent<ScrollItem>(), leftestIndex + 3);
+                    SetItemIndex(content.GetChild(0).GetComponent<ScrollItem>(), leftestIndex + itemNum - 1);
                 }
             }
             else
             {
-                if (content.localPosition.y + GetItemPos(leftestIndex + 3).y > -displayRange.y)
+                if (content.localPosition.y + GetItemPos(leftestIndex + itemNum - 1).y > -displayRange.y)
                 {
                     leftestIndex++;
-                    SetItemIndex(content.GetChild(0).GetComponent<ScrollItem>(), leftestIndex + 3);
+                    SetItemIndex(content.GetChild(0).GetComponent<ScrollItem>(), leftestIndex + itemNum - 1);
                 }
             }
         }

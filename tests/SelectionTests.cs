@@ -86,7 +86,8 @@ public class SelectionTests : GameTest
     }
 
     // J6: a saved work's dialog offers Continue (into the game with its progress) or, when finished, Share (the
-    // Completed panel); Cancel closes it and Delete removes the work's files.
+    // Completed panel), also when its thumbnail was hidden before the picture's data came; Cancel closes it and Delete
+    // removes the work's files.
     [Fact]
     public void SavedWorkDialog()
     {
@@ -101,6 +102,9 @@ public class SelectionTests : GameTest
         Run("click " + Dialog + "/btn_Cancel", "click " + Selection + "/panel_Main/btn_Container/btn_Album", "frames 10");
         Assert.False(IsActive(Dialog));
         Assert.Equal(3, ActiveChildren(RowOne + "/viewport/content"));
+        Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5", "click " + second, "click " + Selection + "/panel_Main/btn_Container/btn_Album", "frames 5");
+        Assert.True(IsActive(Dialog + "/btn_Continue"));
+        Run("click " + Dialog + "/btn_Cancel");
         Run("click " + Selection + "/panel_Main/btn_Container/btn_HistoricalAlbum", "frames 5", "click " + second, "frames 5");
         Assert.True(IsActive(Dialog + "/btn_Continue"));
         Run("click " + Dialog + "/btn_Continue", "frames 10");

@@ -41,7 +41,7 @@ public class HistoricalTextureItem : BaseTextureItem
     HistoricalObject historicalObject;
     GameObject textureItemGameObject;
     bool isTextureItemShow;
-    bool isLineDarftLoaded;
+    bool isLineDraftLoaded;
     bool isHistoricalColoringLoaded;
     bool isFakeUnlock;
     /// <summary>
@@ -61,7 +61,7 @@ public class HistoricalTextureItem : BaseTextureItem
 
         string fileLocation = string.Format("Album/{0}/LineDraft/{1}", historicalObject.TextureInfoFolderName, historicalObject.TextureInfoName);
         string url = string.Format("https://assets.example/library/TextureInfoFolder_v4/{0}/LineDraft/{1}.png", historicalObject.TextureInfoFolderName, historicalObject.TextureInfoName);
-        GlobalControl.Instance.LoadLineDarft(fileLocation, url, LoadLineDarftCallBack);
+        GlobalControl.Instance.LoadLineDraft(fileLocation, url, LoadLineDraftCallBack);
 
         if (GlobalControl.Instance.GetAlbumDict().ContainsKey(historicalObject.AlbumName))
         {
@@ -86,7 +86,7 @@ public class HistoricalTextureItem : BaseTextureItem
         // Resets the load flags and clears the textures before the object goes back to the pool. A
         // reused object then shows no old image, and callbacks that arrive late are ignored.
         if (textureItemGameObject == null || !isTextureItemShow) return;
-        isLineDarftLoaded = false;
+        isLineDraftLoaded = false;
         isHistoricalColoringLoaded = false;
         Transform rawImgTransform = textureItemGameObject.transform.Find("rawImg_LineDraft");
         rawImgTransform.GetComponent<RawImage>().texture = null;
@@ -98,7 +98,7 @@ public class HistoricalTextureItem : BaseTextureItem
         isTextureItemShow = false;
     }
 
-    void LoadLineDarftCallBack(string error, Texture2D texture2D)
+    void LoadLineDraftCallBack(string error, Texture2D texture2D)
     {
         if (!string.IsNullOrEmpty(error))
         {
@@ -107,10 +107,10 @@ public class HistoricalTextureItem : BaseTextureItem
         }
         // The callback can arrive after the item was hidden. A null object means it is out of
         // view, so the texture is dropped.
-        if (textureItemGameObject == null || isLineDarftLoaded) return;
+        if (textureItemGameObject == null || isLineDraftLoaded) return;
         Transform rawImgTransform = textureItemGameObject.transform.Find("rawImg_LineDraft");
         rawImgTransform.GetComponent<RawImage>().texture = texture2D;
-        isLineDarftLoaded = true;
+        isLineDraftLoaded = true;
     }
 
     void LoadHistoricalColoringCallBack(Texture2D texture2D)
@@ -137,7 +137,7 @@ public class HistoricalTextureItem : BaseTextureItem
     void HistoricalTextureItemClick()
     {
         // Clicks are ignored until both textures have loaded.
-        if (!isLineDarftLoaded || historicalObject == null || !isHistoricalColoringLoaded) return;
+        if (!isLineDraftLoaded || historicalObject == null || !isHistoricalColoringLoaded) return;
         if (GlobalControl.Instance.GetAlbumDict().ContainsKey(historicalObject.AlbumName))
         {
             var album = GlobalControl.Instance.GetAlbumDict()[historicalObject.AlbumName];

@@ -175,7 +175,7 @@ namespace DigitalColoring
                 // into with LoadRawTextureData. A different size would not fit those textures.
                 pixels_coloring = new byte[selected_TextureInfo.TexWidth * selected_TextureInfo.TexHeight * 4];
                 rawImg_LineDraft.gameObject.SetActive(true);
-                rawImg_LineDraft.texture = globalControl.GetSelectedLineDarft();
+                rawImg_LineDraft.texture = globalControl.GetSelectedLineDraft();
 
                 //非分色图
                 if (!selected_TextureInfo.IsColorful)
@@ -576,7 +576,7 @@ namespace DigitalColoring
             bool isError = false;
             // The callback sets either the texture or the error flag. The loop below polls both
             // each frame.
-            globalControl.LoadLineDarft(path_localTexture2d, path_serverTexture2d, (error, texture2d) => {
+            globalControl.LoadLineDraft(path_localTexture2d, path_serverTexture2d, (error, texture2d) => {
                 if (!string.IsNullOrEmpty(error))
                 {
                     isError = true;
@@ -645,7 +645,7 @@ namespace DigitalColoring
             PlayGame(textureInfo, historicalObject, linedraft);
         }
 
-        void PlayGame(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDarft) {
+        void PlayGame(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDraft) {
             // Input is restored before GoBack so the pop goes through. The new selection is set
             // before GamePanel is pushed, because that panel reads it on entry.
             canvasGroup.blocksRaycasts = true;
@@ -653,7 +653,7 @@ namespace DigitalColoring
             globalControl.GetLoadingItem().ShowLoading();
             globalControl.SetSelectedTextureInfo(textureInfo);
             globalControl.SetSelectedHistoricalObject(historicalObject);
-            globalControl.SetSelectedLineDarft(lineDarft);
+            globalControl.SetSelectedLineDraft(lineDraft);
             uIManager.PushPanel(PanelType.GamePanel);
         }
 

@@ -421,8 +421,8 @@ namespace DigitalColoring
                 {
                     item.gameObject.SetActive(false);
                 }
-                rawImg_LineDraft.texture = globalControl.GetSelectedLineDarft();
-                rawImg_LineDraft1.texture = globalControl.GetSelectedLineDarft();
+                rawImg_LineDraft.texture = globalControl.GetSelectedLineDraft();
+                rawImg_LineDraft1.texture = globalControl.GetSelectedLineDraft();
             }
             else
             {
@@ -1016,11 +1016,11 @@ namespace DigitalColoring
                     // CompletedPanel opens with the same picture, history and line draft.
                     var tempTexureInfo = currentTextureInfo;
                     var tempHistoricalObject = currentHistoricalObject;
-                    var tempLineDarft = globalControl.GetSelectedLineDarft();
+                    var tempLineDraft = globalControl.GetSelectedLineDraft();
                     uIManager.PopPanel();
                     globalControl.SetSelectedTextureInfo(tempTexureInfo);
                     globalControl.SetSelectedHistoricalObject(tempHistoricalObject);
-                    globalControl.SetSelectedLineDarft(tempLineDarft);
+                    globalControl.SetSelectedLineDraft(tempLineDraft);
                     uIManager.PushPanel(PanelType.CompletedPanel);
                 }
                 else
@@ -1029,11 +1029,11 @@ namespace DigitalColoring
                     {
                         var tempTexureInfo = currentTextureInfo;
                         var tempHistoricalObject = currentHistoricalObject;
-                        var tempLineDarft = globalControl.GetSelectedLineDarft();
+                        var tempLineDraft = globalControl.GetSelectedLineDraft();
                         uIManager.PopPanel();
                         globalControl.SetSelectedTextureInfo(tempTexureInfo);
                         globalControl.SetSelectedHistoricalObject(tempHistoricalObject);
-                        globalControl.SetSelectedLineDarft(tempLineDarft);
+                        globalControl.SetSelectedLineDraft(tempLineDraft);
                         uIManager.PushPanel(PanelType.CompletedPanel);
                     }));
                 }
@@ -1044,11 +1044,11 @@ namespace DigitalColoring
                 {
                     var tempTexureInfo = currentTextureInfo;
                     var tempHistoricalObject = currentHistoricalObject;
-                    var tempLineDarft = globalControl.GetSelectedLineDarft();
+                    var tempLineDraft = globalControl.GetSelectedLineDraft();
                     uIManager.PopPanel();
                     globalControl.SetSelectedTextureInfo(tempTexureInfo);
                     globalControl.SetSelectedHistoricalObject(tempHistoricalObject);
-                    globalControl.SetSelectedLineDarft(tempLineDarft);
+                    globalControl.SetSelectedLineDraft(tempLineDraft);
                     uIManager.PushPanel(PanelType.CompletedPanel);
                 }));
             }

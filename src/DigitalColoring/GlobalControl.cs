@@ -208,14 +208,14 @@ namespace DigitalColoring
             gameFieldManager.SetSelectedHistoricalObject(historicalObject);
         }
 
-        public Texture2D GetSelectedLineDarft()
+        public Texture2D GetSelectedLineDraft()
         {
-            return gameFieldManager.GetSelectedLineDarft();
+            return gameFieldManager.GetSelectedLineDraft();
         }
 
-        public void SetSelectedLineDarft(Texture2D selectedLineDraft)
+        public void SetSelectedLineDraft(Texture2D selectedLineDraft)
         {
-            gameFieldManager.SetSelectedLineDarft(selectedLineDraft);
+            gameFieldManager.SetSelectedLineDraft(selectedLineDraft);
         }
 
 
@@ -334,14 +334,14 @@ namespace DigitalColoring
         }
 
 
-        public void LoadLineDarft(string path_local, string path_Server, System.Action<string, Texture2D> callBack)
+        public void LoadLineDraft(string path_local, string path_Server, System.Action<string, Texture2D> callBack)
         {
-            resourceLoaderManager.LoadLineDarft(path_local, path_Server, callBack);
+            resourceLoaderManager.LoadLineDraft(path_local, path_Server, callBack);
         }
 
-        public IEnumerator LoadLineDarftIEnumerator(string path_local, string path_Server, System.Action<string, Texture2D> callBack)
+        public IEnumerator LoadLineDraftIEnumerator(string path_local, string path_Server, System.Action<string, Texture2D> callBack)
         {
-            return resourceLoaderManager.LoadLineDarftIEnumerator(path_local, path_Server, callBack);
+            return resourceLoaderManager.LoadLineDraftIEnumerator(path_local, path_Server, callBack);
         }
 
         #endregion

@@ -523,14 +523,14 @@ namespace DigitalColoring
             callBack(null, json, svgtext, recolorpng);
         }
         #region 加载线稿
-        public void LoadLineDarft(string path_local, string path_Server, Action<string, Texture2D> callBack)
+        public void LoadLineDraft(string path_local, string path_Server, Action<string, Texture2D> callBack)
         {
-            globalControl.StartCoroutine(LoadLineDarftIEnumerator(path_local, path_Server, callBack));
+            globalControl.StartCoroutine(LoadLineDraftIEnumerator(path_local, path_Server, callBack));
         }
         /// <summary>
         /// path_local is not used; the cache key is the MD5 of the server URL.
         /// </summary>
-        public IEnumerator LoadLineDarftIEnumerator(string path_local, string path_Server, Action<string, Texture2D> callBack)
+        public IEnumerator LoadLineDraftIEnumerator(string path_local, string path_Server, Action<string, Texture2D> callBack)
         {
             string md5Str = GetMd5String(path_Server);
             string cachePath = Application.persistentDataPath + "/Cache/";

@@ -18,7 +18,7 @@ namespace DigitalColoring
         private Transform panel_Main_SelectedHistoricalPanel;
         private TextureInfo selectedHistoricalTextureItem_TextureInfo;
         private HistoricalObject selectedHistoricalTextureItem_HistoricalObject;
-        private Texture2D selectedHistoricalTextureItem_LineDarft;
+        private Texture2D selectedHistoricalTextureItem_LineDraft;
         private Image MusicBtnImage1;
         private Image MusicBtnImage2;
         [SerializeField]
@@ -168,7 +168,7 @@ namespace DigitalColoring
 
             selectedHistoricalTextureItem_TextureInfo = null;
             selectedHistoricalTextureItem_HistoricalObject = null;
-            selectedHistoricalTextureItem_LineDarft = null;
+            selectedHistoricalTextureItem_LineDraft = null;
             panel_Main_SelectedHistoricalPanel.Find("Picture/rawImg_LineDarft").GetComponent<RawImage>().texture = null;
             panel_Main_SelectedHistoricalPanel.Find("Picture/rwaImg_Coloring").GetComponent<RawImage>().texture = null;
             Resources.UnloadUnusedAssets();
@@ -594,7 +594,7 @@ namespace DigitalColoring
             MainManager.Instance.ButtonToPixelArt();
         }
 
-        private void HistoricalTextureItemClick(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDarft, Texture2D coloring)
+        private void HistoricalTextureItemClick(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDraft, Texture2D coloring)
         {
             // Album and saved-work visibility updates are frozen while the dialog is open. Delete
             // and Cancel turn them back on; OnResume does so after Continue or Share.
@@ -602,11 +602,11 @@ namespace DigitalColoring
             panel_Main_SelectedHistoricalPanel.gameObject.SetActive(true);
             selectedHistoricalTextureItem_TextureInfo = textureInfo;
             selectedHistoricalTextureItem_HistoricalObject = historicalObject;
-            selectedHistoricalTextureItem_LineDarft = lineDarft;
+            selectedHistoricalTextureItem_LineDraft = lineDraft;
             // The line-art layer is hidden for pure-vector or colourful pictures, and only the
             // coloured texture is shown.
             panel_Main_SelectedHistoricalPanel.Find("Picture/rawImg_LineDarft").gameObject.SetActive(!(textureInfo.IsPureVector || textureInfo.IsColorful));
-            panel_Main_SelectedHistoricalPanel.Find("Picture/rawImg_LineDarft").GetComponent<RawImage>().texture = lineDarft;
+            panel_Main_SelectedHistoricalPanel.Find("Picture/rawImg_LineDarft").GetComponent<RawImage>().texture = lineDraft;
             panel_Main_SelectedHistoricalPanel.Find("Picture/rwaImg_Coloring").GetComponent<RawImage>().texture = coloring;
             // The picture counts as finished only when the progress string is exactly "100%".
             // Finished work offers Share, and anything else offers Continue.
@@ -653,12 +653,12 @@ namespace DigitalColoring
             }
             panel_Main_SelectedHistoricalPanel.gameObject.SetActive(false);
             globalControl.GetLoadingItem().ShowLoading();
-            PlayGame(selectedHistoricalTextureItem_TextureInfo, selectedHistoricalTextureItem_HistoricalObject, selectedHistoricalTextureItem_LineDarft);
+            PlayGame(selectedHistoricalTextureItem_TextureInfo, selectedHistoricalTextureItem_HistoricalObject, selectedHistoricalTextureItem_LineDraft);
         }
         private void HistoricalObject_Share()
         {
             panel_Main_SelectedHistoricalPanel.gameObject.SetActive(false);
-            ShowCompletedPanel(selectedHistoricalTextureItem_TextureInfo, selectedHistoricalTextureItem_HistoricalObject, selectedHistoricalTextureItem_LineDarft);
+            ShowCompletedPanel(selectedHistoricalTextureItem_TextureInfo, selectedHistoricalTextureItem_HistoricalObject, selectedHistoricalTextureItem_LineDraft);
         }
         private void HistoricalObject_Cancel()
         {
@@ -669,19 +669,19 @@ namespace DigitalColoring
         /// The selection is stored on globalControl before the panel is pushed, because the next
         /// panel reads it from there.
         /// </summary>
-        private void PlayGame(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDarft)
+        private void PlayGame(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDraft)
         {
             globalControl.SetSelectedTextureInfo(textureInfo);
             globalControl.SetSelectedHistoricalObject(historicalObject);
-            globalControl.SetSelectedLineDarft(lineDarft);
+            globalControl.SetSelectedLineDraft(lineDraft);
             uIManager.PushPanel(PanelType.GamePanel);
         }
 
-        private void ShowCompletedPanel(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDarft)
+        private void ShowCompletedPanel(TextureInfo textureInfo, HistoricalObject historicalObject, Texture2D lineDraft)
         {
             globalControl.SetSelectedTextureInfo(textureInfo);
             globalControl.SetSelectedHistoricalObject(historicalObject);
-            globalControl.SetSelectedLineDarft(lineDarft);
+            globalControl.SetSelectedLineDraft(lineDraft);
             uIManager.PushPanel(PanelType.CompletedPanel);
         }
 

@@ -172,7 +172,7 @@ namespace DigitalColoring
         /// <summary>
         /// 线稿贴图是否已经拉取完毕
         /// </summary>
-        private bool isLineDarftLoaded;
+        private bool isLineDraftLoaded;
         /// <summary>
         /// 上过色的贴图是否已经拉取完毕
         /// </summary>
@@ -323,7 +323,7 @@ namespace DigitalColoring
             string path_localTexture2d = $"Album/{this.textureInfoFolderName}/LineDraft/{this.textureInfoName}";
             string path_serverTexture2d = $"https://cdn.example/coloring/TextureInfoFolder_v4/{this.textureInfoFolderName}/LineDraft/{this.textureInfoName}.png";
             this.textureItemGameObject.transform.Find("rawImg_LineDraft").gameObject.SetActive(true);
-            yield return GlobalControl.Instance.LoadLineDarftIEnumerator(path_localTexture2d, path_serverTexture2d, (error, texture2D) =>
+            yield return GlobalControl.Instance.LoadLineDraftIEnumerator(path_localTexture2d, path_serverTexture2d, (error, texture2D) =>
             {
                 if (!string.IsNullOrEmpty(error))
                 {
@@ -333,10 +333,10 @@ namespace DigitalColoring
                 if (this.textureItemGameObject == null)
                     return;
                 // Ignores a second delivery after the line draft has been set once for this spawn.
-                if (this.isLineDarftLoaded)
+                if (this.isLineDraftLoaded)
                     return;
                 this.textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture = texture2D;
-                this.isLineDarftLoaded = true;
+                this.isLineDraftLoaded = true;
             });
             yield return null;
             // A tile counts as locked only while it is flagged locked, its name is not in
@@ -380,7 +380,7 @@ namespace DigitalColoring
 
             // Flags and textures are reset before the object goes back to the pool, so a reused
             // tile starts blank and late callbacks reload instead of being skipped.
-            this.isLineDarftLoaded = false;
+            this.isLineDraftLoaded = false;
             this.isHistoricalColoringLoaded = false;
             this.textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture = null;
             this.textureItemGameObject.transform.Find("rawImg_HistoricalColoring").GetComponent<RawImage>().texture = null;
@@ -403,7 +403,7 @@ namespace DigitalColoring
         /// <summary>
         /// 当线稿贴图拉取完毕的回调
         /// </summary>
-        private void LoadLineDarftCallBack(string error, Texture2D texture2D)
+        private void LoadLineDraftCallBack(string error, Texture2D texture2D)
         {
             if (!string.IsNullOrEmpty(error))
             {
@@ -412,10 +412,10 @@ namespace DigitalColoring
             }
             if (this.textureItemGameObject == null)
                 return;
-            if (this.isLineDarftLoaded)
+            if (this.isLineDraftLoaded)
                 return;
             this.textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture = texture2D;
-            this.isLineDarftLoaded = true;
+            this.isLineDraftLoaded = true;
         }
         private void testCallBack(string error, Texture2D texture2D)
         {
@@ -513,7 +513,7 @@ namespace DigitalColoring
         {
             // Clicks are ignored until the line draft, the history record and the coloured texture
             // have all loaded.
-            if (!this.isLineDarftLoaded || this.historicalObject == null || !isHistoricalColoringLoaded)
+            if (!this.isLineDraftLoaded || this.historicalObject == null || !isHistoricalColoringLoaded)
                 return;
             // A finished picture opens the result even when the item is locked.
             if (this.isCompleted)
@@ -526,7 +526,7 @@ namespace DigitalColoring
                 GlobalControl.Instance.SetselectedTextureItem(this);
                 string path_localLineDraft = $"Album/{this.textureInfoFolderName}/LineDraft/{this.textureInfoName}";
                 string path_serverLineDraft = $"https://cdn.example/coloring/TextureInfoFolder_v4/{this.textureInfoFolderName}/LineDraft/{this.textureInfoName}.png";
-                GlobalControl.Instance.LoadLineDarft(path_localLineDraft, path_serverLineDraft, testCallBack);
+                GlobalControl.Instance.LoadLineDraft(path_localLineDraft, path_serverLineDraft, testCallBack);
 
                 GlobalControl.Instance.GetWatchVideoPopup().animator.Play("WatchVedioPopup_show");
                 GlobalControl.Instance.GetWatchVideoPopup().isShowing = true;
@@ -625,7 +625,7 @@ namespace DigitalColoring
         private void PlayGame()
         {
             // Repeats the click guard because FakeUnlock calls PlayGame directly.
-            if (!this.isLineDarftLoaded || this.historicalObject == null || !isHistoricalColoringLoaded)
+            if (!this.isLineDraftLoaded || this.historicalObject == null || !isHistoricalColoringLoaded)
                 return;
             // The loading view is shown before the async fetch starts.
             GlobalControl.Instance.GetLoadingItem().ShowLoading();

@@ -36,8 +36,8 @@ public class Album
         All_Scroll_AlbumChildren = scroll_Children;
     }
 
-    bool isAlubmShow_Main;
-    bool isAlubmShow_All;
+    bool isAlbumShow_Main;
+    bool isAlbumShow_All;
     /// <summary>
     /// Only sets the visibility flag; the items appear on the next drag event.
     /// </summary>
@@ -45,16 +45,16 @@ public class Album
     {
         if (panelEnum == SelectionPanelEnum.Main)
         {
-            if (!isAlubmShow_Main)
+            if (!isAlbumShow_Main)
             {
-                isAlubmShow_Main = true;
+                isAlbumShow_Main = true;
             }
         }
         if (panelEnum == SelectionPanelEnum.All)
         {
-            if (!isAlubmShow_All)
+            if (!isAlbumShow_All)
             {
-                isAlubmShow_All = true;
+                isAlbumShow_All = true;
             }
         }
     }
@@ -67,24 +67,24 @@ public class Album
     {
         if (panelEnum == SelectionPanelEnum.Main)
         {
-            if (isAlubmShow_Main)
+            if (isAlbumShow_Main)
             {
                 foreach (var item in Dict_TextureItem.Values)
                 {
                     item.TextureItemHide(panelEnum);
                 }
-                isAlubmShow_Main = false;
+                isAlbumShow_Main = false;
             }
         }
         if (panelEnum == SelectionPanelEnum.All)
         {
-            if (isAlubmShow_All)
+            if (isAlbumShow_All)
             {
                 foreach (var item in Dict_TextureItem.Values)
                 {
                     item.TextureItemHide(panelEnum);
                 }
-                isAlubmShow_All = false;
+                isAlbumShow_All = false;
             }
         }
     }
@@ -96,14 +96,14 @@ public class Album
     {
         if (panelEnum == SelectionPanelEnum.Main)
         {
-            if (!isAlubmShow_Main)
+            if (!isAlbumShow_Main)
             {
                 return;
             }
         }
         if (panelEnum == SelectionPanelEnum.All)
         {
-            if (!isAlubmShow_All)
+            if (!isAlbumShow_All)
             {
                 return;
             }
@@ -116,7 +116,7 @@ public class Album
         {
             var viewport = new RectTransform();
             var localPos = Vector3.zero;
-            bool driection = false;
+            bool isHorizontal = false;
             var t = Vector2.zero;
             var a = 0f;
             var b = 0f;
@@ -127,7 +127,7 @@ public class Album
                 case SelectionPanelEnum.Main:
                     viewport = Main_Scroll_AlbumChildren.viewport;
                     localPos = item.main_Parent.TransformPoint(item.Main_LocalPosition);
-                    driection = Main_Scroll_AlbumChildren.horizontal;
+                    isHorizontal = Main_Scroll_AlbumChildren.horizontal;
                     a = item.main_rectXMin;
                     b = item.main_rectXMax;
                     c = item.main_rectYMin;
@@ -136,7 +136,7 @@ public class Album
                 case SelectionPanelEnum.All:
                     viewport = All_Scroll_AlbumChildren.viewport;
                     localPos = item.all_Parent.TransformPoint(item.All_LocalPosition);
-                    driection = All_Scroll_AlbumChildren.horizontal;
+                    isHorizontal = All_Scroll_AlbumChildren.horizontal;
                     a = item.all_rectXMin;
                     b = item.all_rectXMax;
                     c = item.all_rectYMin;
@@ -147,7 +147,7 @@ public class Album
             // The item's world point is used as the screen point, with a null camera as in a
             // Screen Space Overlay canvas.
             RectTransformUtility.ScreenPointToLocalPointInRectangle(viewport, localPos, null, out t);
-            if (driection)
+            if (isHorizontal)
             {
                 if ((t.x + a >= viewport.rect.xMin && t.x + a <= viewport.rect.xMax)
                     || (t.x + b >= viewport.rect.xMin && t.x + b <= viewport.rect.xMax))

@@ -268,13 +268,13 @@ namespace DigitalColoring
                     List<int> overflow_part_Ids = new List<int>();
                     // Ids the texture info no longer contains are collected first and removed
                     // afterwards, because the list cannot be changed while it is being enumerated.
-                    foreach (int historicalColroing in selected_HistoricalObject.List_HistoricalColoring)
+                    foreach (int historicalColoring in selected_HistoricalObject.List_HistoricalColoring)
                     {
-                        if (selected_TextureInfo.ContainsPartId(historicalColroing))
+                        if (selected_TextureInfo.ContainsPartId(historicalColoring))
                         {
                             continue;
                         }
-                        overflow_part_Ids.Add(historicalColroing);
+                        overflow_part_Ids.Add(historicalColoring);
                     }
                     if (overflow_part_Ids.Count > 0)
                     {
@@ -527,7 +527,7 @@ namespace DigitalColoring
                 }
 
                 //找到当前相册中还未完成的第一张图片
-                HistoricalObject histroicalObject_SelectedAlbum = null;
+                HistoricalObject historicalObject_SelectedAlbum = null;
                 // Pictures are sorted by how many parts are coloured, least first. The first one
                 // not at "100%" is chosen. A null progress counts as unfinished.
                 list_HistoricalObject.Sort((left, right) => {
@@ -546,22 +546,22 @@ namespace DigitalColoring
                     if (temp.ColoringProgress != null && temp.ColoringProgress.Equals("100%")) {
                         continue;
                     }
-                    histroicalObject_SelectedAlbum = temp;
+                    historicalObject_SelectedAlbum = temp;
                     break;
                 }
 
                 //已涂色完成
-                if (histroicalObject_SelectedAlbum == null) {
+                if (historicalObject_SelectedAlbum == null) {
                     canvasGroup.blocksRaycasts = true;
                     GoBack();
                     return;
                 }
                 else {
                     //在这里清空加速的key，因为重新下载历史记录了
-                    globalControl.GetAlbumDict()[histroicalObject_SelectedAlbum.AlbumName].Dict_TextureItem[histroicalObject_SelectedAlbum.TextureInfoName].ClearHistoricalObject();
+                    globalControl.GetAlbumDict()[historicalObject_SelectedAlbum.AlbumName].Dict_TextureItem[historicalObject_SelectedAlbum.TextureInfoName].ClearHistoricalObject();
                     // Loading continues in a coroutine, because the downloads report back through
                     // callbacks.
-                    StartCoroutine(PlayGameIEnumerator(histroicalObject_SelectedAlbum));
+                    StartCoroutine(PlayGameIEnumerator(historicalObject_SelectedAlbum));
                 }
             });
         }

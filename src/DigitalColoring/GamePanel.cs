@@ -1014,11 +1014,11 @@ namespace DigitalColoring
                     Save();
                     // The selection is copied before PopPanel and set again after it, so
                     // CompletedPanel opens with the same picture, history and line draft.
-                    var tempTexureInfo = currentTextureInfo;
+                    var tempTextureInfo = currentTextureInfo;
                     var tempHistoricalObject = currentHistoricalObject;
                     var tempLineDraft = globalControl.GetSelectedLineDraft();
                     uIManager.PopPanel();
-                    globalControl.SetSelectedTextureInfo(tempTexureInfo);
+                    globalControl.SetSelectedTextureInfo(tempTextureInfo);
                     globalControl.SetSelectedHistoricalObject(tempHistoricalObject);
                     globalControl.SetSelectedLineDraft(tempLineDraft);
                     uIManager.PushPanel(PanelType.CompletedPanel);
@@ -1027,11 +1027,11 @@ namespace DigitalColoring
                 {
                     StartCoroutine(SaveAsync_Colorful(() =>
                     {
-                        var tempTexureInfo = currentTextureInfo;
+                        var tempTextureInfo = currentTextureInfo;
                         var tempHistoricalObject = currentHistoricalObject;
                         var tempLineDraft = globalControl.GetSelectedLineDraft();
                         uIManager.PopPanel();
-                        globalControl.SetSelectedTextureInfo(tempTexureInfo);
+                        globalControl.SetSelectedTextureInfo(tempTextureInfo);
                         globalControl.SetSelectedHistoricalObject(tempHistoricalObject);
                         globalControl.SetSelectedLineDraft(tempLineDraft);
                         uIManager.PushPanel(PanelType.CompletedPanel);
@@ -1042,11 +1042,11 @@ namespace DigitalColoring
             {
                 StartCoroutine(SaveAsync(() =>
                 {
-                    var tempTexureInfo = currentTextureInfo;
+                    var tempTextureInfo = currentTextureInfo;
                     var tempHistoricalObject = currentHistoricalObject;
                     var tempLineDraft = globalControl.GetSelectedLineDraft();
                     uIManager.PopPanel();
-                    globalControl.SetSelectedTextureInfo(tempTexureInfo);
+                    globalControl.SetSelectedTextureInfo(tempTextureInfo);
                     globalControl.SetSelectedHistoricalObject(tempHistoricalObject);
                     globalControl.SetSelectedLineDraft(tempLineDraft);
                     uIManager.PushPanel(PanelType.CompletedPanel);
@@ -1304,9 +1304,9 @@ namespace DigitalColoring
             if (eventData.pointerId == 1)//两个手指按下的时候
             {
                 twoFingerDrag = true;//开始双指操作,记录双指点下后的中心点到图片中心点的偏移量
-                Vector2 doubleScenter = new Vector2((Input.GetTouch(0).position.x + Input.GetTouch(1).position.x) / 2, (Input.GetTouch(0).position.y + Input.GetTouch(1).position.y) / 2);
+                Vector2 twoFingerCenter = new Vector2((Input.GetTouch(0).position.x + Input.GetTouch(1).position.x) / 2, (Input.GetTouch(0).position.y + Input.GetTouch(1).position.y) / 2);
                 Vector2 centerPos;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").transform as RectTransform, doubleScenter, Camera.main, out centerPos);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").transform as RectTransform, twoFingerCenter, Camera.main, out centerPos);
                 // The offset is stored at scale 1, so Update can rescale it while zooming.
                 twoFingerDragOffset = ((coloringBoard as RectTransform).anchoredPosition - centerPos) / coloringBoard.localScale.x;
             }

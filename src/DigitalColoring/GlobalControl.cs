@@ -328,9 +328,9 @@ namespace DigitalColoring
             resourceLoaderManager.LoadColorfulTextureInfo(path_json, path_colorful, callBack);
         }
 
-        public void LoadPureVectorTextureInfo(string path_json, string path_svg, string paht_recolor, System.Action<string, string, string, byte[]> callBack)
+        public void LoadPureVectorTextureInfo(string path_json, string path_svg, string path_recolor, System.Action<string, string, string, byte[]> callBack)
         {
-            resourceLoaderManager.LoadPureVectorTextureInfo(path_json, path_svg, paht_recolor, callBack);
+            resourceLoaderManager.LoadPureVectorTextureInfo(path_json, path_svg, path_recolor, callBack);
         }
 
 

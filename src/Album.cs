@@ -117,40 +117,40 @@ public class Album
             var viewport = new RectTransform();
             var localPos = Vector3.zero;
             bool isHorizontal = false;
-            var t = Vector2.zero;
-            var a = 0f;
-            var b = 0f;
-            var c = 0f;
-            var d = 0f;
+            var center = Vector2.zero;
+            var rectXMin = 0f;
+            var rectXMax = 0f;
+            var rectYMin = 0f;
+            var rectYMax = 0f;
             switch (panelEnum)
             {
                 case SelectionPanelEnum.Main:
                     viewport = Main_Scroll_AlbumChildren.viewport;
                     localPos = item.main_Parent.TransformPoint(item.Main_LocalPosition);
                     isHorizontal = Main_Scroll_AlbumChildren.horizontal;
-                    a = item.main_rectXMin;
-                    b = item.main_rectXMax;
-                    c = item.main_rectYMin;
-                    d = item.main_rectYMax;
+                    rectXMin = item.main_rectXMin;
+                    rectXMax = item.main_rectXMax;
+                    rectYMin = item.main_rectYMin;
+                    rectYMax = item.main_rectYMax;
                     break;
                 case SelectionPanelEnum.All:
                     viewport = All_Scroll_AlbumChildren.viewport;
                     localPos = item.all_Parent.TransformPoint(item.All_LocalPosition);
                     isHorizontal = All_Scroll_AlbumChildren.horizontal;
-                    a = item.all_rectXMin;
-                    b = item.all_rectXMax;
-                    c = item.all_rectYMin;
-                    d = item.all_rectYMax;
+                    rectXMin = item.all_rectXMin;
+                    rectXMax = item.all_rectXMax;
+                    rectYMin = item.all_rectYMin;
+                    rectYMax = item.all_rectYMax;
                     break;
             }
 
             // The item's world point is used as the screen point, with a null camera as in a
             // Screen Space Overlay canvas.
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(viewport, localPos, null, out t);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(viewport, localPos, null, out center);
             if (isHorizontal)
             {
-                if ((t.x + a >= viewport.rect.xMin && t.x + a <= viewport.rect.xMax)
-                    || (t.x + b >= viewport.rect.xMin && t.x + b <= viewport.rect.xMax))
+                if ((center.x + rectXMin >= viewport.rect.xMin && center.x + rectXMin <= viewport.rect.xMax)
+                    || (center.x + rectXMax >= viewport.rect.xMin && center.x + rectXMax <= viewport.rect.xMax))
                 {
                     item.TextureItemShow(panelEnum);
                 }
@@ -161,8 +161,8 @@ public class Album
             }
             else
             {
-                if ((t.y + c >= viewport.rect.yMin && t.y + c <= viewport.rect.yMax)
-                    || (t.y + d >= viewport.rect.yMin && t.y + d <= viewport.rect.yMax))
+                if ((center.y + rectYMin >= viewport.rect.yMin && center.y + rectYMin <= viewport.rect.yMax)
+                    || (center.y + rectYMax >= viewport.rect.yMin && center.y + rectYMax <= viewport.rect.yMax))
                 {
                     item.TextureItemShow(panelEnum);
                 }

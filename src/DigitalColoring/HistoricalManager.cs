@@ -262,8 +262,8 @@ namespace DigitalColoring
                     string json = www.text;
                     // Every file in Json/ is parsed with no check on its name; a file that fails
                     // to read is skipped and left out of the list.
-                    HistoricalObject textureInfo = globalControl.ParseHistoricalObject(json);
-                    result.Add(textureInfo);
+                    HistoricalObject historicalObject = globalControl.ParseHistoricalObject(json);
+                    result.Add(historicalObject);
                 }
             }
             callBack(result);

@@ -98,16 +98,16 @@ namespace DigitalColoring
                 globalControl.UnSpawn(go_textureItem);
 
                 //All Panel
-                Vector2 textureItemAnchoredPosition2 = new Vector2(0 + 280 + (count % 2) * (500 + 20), -(280 + (count / 2) * (500 + 20)));
-                GameObject go_textureItem2 = globalControl.Spawn("SelectionPrefabs/item_Texture", album.All_Scroll_AlbumChildren.content);
-                (go_textureItem2.transform as RectTransform).anchorMin = TextureItem.all_anchors;
-                (go_textureItem2.transform as RectTransform).anchorMax = TextureItem.all_anchors;
-                (go_textureItem2.transform as RectTransform).anchoredPosition = textureItemAnchoredPosition2;
-                Vector3 textureItemLocalPosition2 = (go_textureItem2.transform as RectTransform).localPosition;
-                globalControl.UnSpawn(go_textureItem2);
+                Vector2 textureItemAnchoredPosition_All = new Vector2(0 + 280 + (count % 2) * (500 + 20), -(280 + (count / 2) * (500 + 20)));
+                GameObject go_textureItem_All = globalControl.Spawn("SelectionPrefabs/item_Texture", album.All_Scroll_AlbumChildren.content);
+                (go_textureItem_All.transform as RectTransform).anchorMin = TextureItem.all_anchors;
+                (go_textureItem_All.transform as RectTransform).anchorMax = TextureItem.all_anchors;
+                (go_textureItem_All.transform as RectTransform).anchoredPosition = textureItemAnchoredPosition_All;
+                Vector3 textureItemLocalPosition_All = (go_textureItem_All.transform as RectTransform).localPosition;
+                globalControl.UnSpawn(go_textureItem_All);
 
-                TextureItem t = album.Dict_TextureItem[item];
-                t.SetTextureItemPosition(textureItemAnchoredPosition, textureItemLocalPosition, textureItemAnchoredPosition2, textureItemLocalPosition2);
+                TextureItem textureItem = album.Dict_TextureItem[item];
+                textureItem.SetTextureItemPosition(textureItemAnchoredPosition, textureItemLocalPosition, textureItemAnchoredPosition_All, textureItemLocalPosition_All);
             }
             // Width is 40 + n*430 - 30, e.g. 5 items give 2160.
             album.Main_Scroll_AlbumChildren.content.sizeDelta = new Vector2(40 + (album.Dict_TextureItem.Count) * (400 + 30) - 30, album.Main_Scroll_AlbumChildren.content.sizeDelta.y);

@@ -287,12 +287,12 @@ namespace DigitalColoring
 
 
             //加载彩色图
-            string md5str1 = GetMd5String(path_colorful);
+            string md5Str_colorful = GetMd5String(path_colorful);
             byte[] colorfulpng;
             //下载资源
-            if (File.Exists(Path.Combine(cachePath, md5str1)))
+            if (File.Exists(Path.Combine(cachePath, md5Str_colorful)))
             {
-                string filePath = "file:///" + Path.Combine(cachePath, md5str1);
+                string filePath = "file:///" + Path.Combine(cachePath, md5Str_colorful);
                 UnityWebRequest request_colorful = UnityWebRequest.Get(filePath);
                 yield return request_colorful.SendWebRequest();
                 if (request_colorful.isHttpError || request_colorful.isNetworkError)
@@ -319,7 +319,7 @@ namespace DigitalColoring
                     Directory.CreateDirectory(cachePath);
                 }
                 // The colour image bytes are cached as downloaded, with no unzipping.
-                File.WriteAllBytes(Path.Combine(cachePath, md5str1), request_colorful.downloadHandler.data);
+                File.WriteAllBytes(Path.Combine(cachePath, md5Str_colorful), request_colorful.downloadHandler.data);
             }
             callBack(null, json, colorfulpng);
         }
@@ -413,12 +413,12 @@ namespace DigitalColoring
             }
             yield return null;
             //加载svg文件
-            string md5Str1 = GetMd5String(path_svg);
+            string md5Str_svg = GetMd5String(path_svg);
             string svgtext;
             //下载资源
-            if (File.Exists(Path.Combine(cachePath, md5Str1)))
+            if (File.Exists(Path.Combine(cachePath, md5Str_svg)))
             {
-                string filePath = "file:///" + Path.Combine(cachePath, md5Str1);
+                string filePath = "file:///" + Path.Combine(cachePath, md5Str_svg);
                 UnityWebRequest request_svg = UnityWebRequest.Get(filePath);
                 yield return request_svg.SendWebRequest();
                 if (request_svg.isHttpError || request_svg.isNetworkError)
@@ -485,40 +485,40 @@ namespace DigitalColoring
                 {
                     Directory.CreateDirectory(cachePath);
                 }
-                File.WriteAllText(Path.Combine(cachePath, md5Str1), svgtext);
+                File.WriteAllText(Path.Combine(cachePath, md5Str_svg), svgtext);
             }
             yield return null;
             //加载recolor
-            string md5str2 = GetMd5String(path_recolor);
+            string md5Str_recolor = GetMd5String(path_recolor);
             byte[] recolorpng;
             //下载资源
-            if (File.Exists(Path.Combine(cachePath, md5str2)))
+            if (File.Exists(Path.Combine(cachePath, md5Str_recolor)))
             {
-                string filePath = "file:///" + Path.Combine(cachePath, md5str2);
-                UnityWebRequest request_colorful = UnityWebRequest.Get(filePath);
-                yield return request_colorful.SendWebRequest();
-                if (request_colorful.isHttpError || request_colorful.isNetworkError)
+                string filePath = "file:///" + Path.Combine(cachePath, md5Str_recolor);
+                UnityWebRequest request_recolor = UnityWebRequest.Get(filePath);
+                yield return request_recolor.SendWebRequest();
+                if (request_recolor.isHttpError || request_recolor.isNetworkError)
                 {
-                    callBack(request_colorful.error, null, null, null);
+                    callBack(request_recolor.error, null, null, null);
                     yield break;
                 }
-                recolorpng = request_colorful.downloadHandler.data;
+                recolorpng = request_recolor.downloadHandler.data;
             }
             else
             {
-                UnityWebRequest request_colorful = UnityWebRequest.Get(path_recolor);
-                yield return request_colorful.SendWebRequest();
-                if (request_colorful.isHttpError || request_colorful.isNetworkError)
+                UnityWebRequest request_recolor = UnityWebRequest.Get(path_recolor);
+                yield return request_recolor.SendWebRequest();
+                if (request_recolor.isHttpError || request_recolor.isNetworkError)
                 {
-                    callBack("recolorpng" + request_colorful.error, null, null, null);
+                    callBack("recolorpng" + request_recolor.error, null, null, null);
                     yield break;
                 }
-                recolorpng = request_colorful.downloadHandler.data;
+                recolorpng = request_recolor.downloadHandler.data;
                 if (!Directory.Exists(cachePath))
                 {
                     Directory.CreateDirectory(cachePath);
                 }
-                File.WriteAllBytes(Path.Combine(cachePath, md5str2), request_colorful.downloadHandler.data);
+                File.WriteAllBytes(Path.Combine(cachePath, md5Str_recolor), request_recolor.downloadHandler.data);
             }
             callBack(null, json, svgtext, recolorpng);
         }

@@ -160,9 +160,9 @@ namespace DigitalColoring
                 album.AlbumHide(SelectionPanelEnum.Main);
                 album.AlbumHide(SelectionPanelEnum.All);
             }
-            foreach (HistoricalTextureItem master in list_HistoricalTextureItem)
+            foreach (HistoricalTextureItem historicalTextureItem in list_HistoricalTextureItem)
             {
-                master.TextureItemHide();
+                historicalTextureItem.TextureItemHide();
             }
             list_HistoricalTextureItem = null;
 
@@ -452,7 +452,7 @@ namespace DigitalColoring
                 }
                 );
             int index = 0;
-            foreach (HistoricalObject master in historicalObjects)
+            foreach (HistoricalObject historicalObject in historicalObjects)
             {
                 // Saved works are laid out in two columns on a 520-unit pitch, with the first
                 // centre at (280, -280). For example, index 3 gives column 1 and row 1, so the
@@ -467,7 +467,7 @@ namespace DigitalColoring
                 // HistoricalTextureItem keeps both positions.
                 Vector3 texturePanelLocalPosition = (newTextureItem.transform as RectTransform).localPosition;
                 globalControl.UnSpawn(newTextureItem);
-                HistoricalTextureItem historicalTextureItem = new HistoricalTextureItem(master, panel_Main_Scroll_HistoricalAlbum.content, texturePanelAnchoredPosition, texturePanelLocalPosition);
+                HistoricalTextureItem historicalTextureItem = new HistoricalTextureItem(historicalObject, panel_Main_Scroll_HistoricalAlbum.content, texturePanelAnchoredPosition, texturePanelLocalPosition);
                 list_HistoricalTextureItem.Add(historicalTextureItem);
                 index++;
             }

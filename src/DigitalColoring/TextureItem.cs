@@ -417,7 +417,7 @@ namespace DigitalColoring
             this.textureItemGameObject.transform.Find("rawImg_LineDraft").GetComponent<RawImage>().texture = texture2D;
             this.isLineDraftLoaded = true;
         }
-        private void testCallBack(string error, Texture2D texture2D)
+        private void LoadWatchVideoPopupImageCallBack(string error, Texture2D texture2D)
         {
             if (!string.IsNullOrEmpty(error))
             {
@@ -526,7 +526,7 @@ namespace DigitalColoring
                 GlobalControl.Instance.SetselectedTextureItem(this);
                 string path_localLineDraft = $"Album/{this.textureInfoFolderName}/LineDraft/{this.textureInfoName}";
                 string path_serverLineDraft = $"https://cdn.example/coloring/TextureInfoFolder_v4/{this.textureInfoFolderName}/LineDraft/{this.textureInfoName}.png";
-                GlobalControl.Instance.LoadLineDraft(path_localLineDraft, path_serverLineDraft, testCallBack);
+                GlobalControl.Instance.LoadLineDraft(path_localLineDraft, path_serverLineDraft, LoadWatchVideoPopupImageCallBack);
 
                 GlobalControl.Instance.GetWatchVideoPopup().animator.Play("WatchVedioPopup_show");
                 GlobalControl.Instance.GetWatchVideoPopup().isShowing = true;

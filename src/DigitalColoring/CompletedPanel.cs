@@ -339,7 +339,7 @@ namespace DigitalColoring
                 }
                 else
                 {
-                    part.Geom.Color = (UnityEngine.Color)part.PartColor;
+                    part.Geom.Color = part.PartColor;
                     // Each mesh holds ten geometries, so the mesh index is GeomIndex / 10 rounded
                     // down. GeomIndex 23 gives mesh 2. The whole mesh of that group is refilled so
                     // the newly coloured geometry shows.
@@ -674,8 +674,7 @@ namespace DigitalColoring
                 {
                     AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("CreateInstance");
                     jo.Call("setContext", currentActivity);
-                    string ret = jo.Call<string>("returnGalleryFolder");
-                    return ret;
+                    return jo.Call<string>("returnGalleryFolder");
                 }
             }
             else

@@ -357,7 +357,7 @@ namespace DigitalColoring
             Vector3 backupPos = coloringBoard.position;
             coloringBoard.position = Vector3.zero;
 
-            ((RectTransform)coloringBoard.GetComponent<RectTransform>())
+            coloringBoard.GetComponent<RectTransform>()
                 .GetLocalCorners(vertices);
 
             //把位置设置回原来的
@@ -817,8 +817,8 @@ namespace DigitalColoring
                     }
                     text_RemaingPart.text = remainPartCount.ToString();
 
-                    text_ColoringProgress.text = string.Format("{0}%", Mathf.FloorToInt((float)coloredPartCount / (float)currentTextureInfo.PartsList.Count * 100));
-                    img_ColoringProgress.fillAmount = (float)coloredPartCount / (float)currentTextureInfo.PartsList.Count;
+                    text_ColoringProgress.text = string.Format("{0}%", Mathf.FloorToInt((float)coloredPartCount / currentTextureInfo.PartsList.Count * 100));
+                    img_ColoringProgress.fillAmount = (float)coloredPartCount / currentTextureInfo.PartsList.Count;
                     // The progress and the part id are kept only in memory here. They reach disk
                     // when Save or SaveAsync runs.
                     currentHistoricalObject.SetColoringProgress(text_ColoringProgress.text);
@@ -850,8 +850,8 @@ namespace DigitalColoring
                     }
                     text_RemaingPart.text = remainPartCount.ToString();
 
-                    text_ColoringProgress.text = string.Format("{0}%", Mathf.FloorToInt((float)coloredPartCount / (float)currentTextureInfo.PartsList.Count * 100));
-                    img_ColoringProgress.fillAmount = (float)coloredPartCount / (float)currentTextureInfo.PartsList.Count;
+                    text_ColoringProgress.text = string.Format("{0}%", Mathf.FloorToInt((float)coloredPartCount / currentTextureInfo.PartsList.Count * 100));
+                    img_ColoringProgress.fillAmount = (float)coloredPartCount / currentTextureInfo.PartsList.Count;
                     currentHistoricalObject.SetColoringProgress(text_ColoringProgress.text);
                     currentHistoricalObject.List_HistoricalColoring.Add(partInfo.PartId);
                 }
@@ -1107,14 +1107,14 @@ namespace DigitalColoring
             yield return new WaitForEndOfFrame();
             var rect = new Rect();
             Vector3[] corners = new Vector3[4];
-            (coloringBoard.transform as RectTransform).GetWorldCorners(corners);//世界坐标 左下 左上 右上 右下 顺时针
+            (coloringBoard as RectTransform).GetWorldCorners(corners);//世界坐标 左下 左上 右上 右下 顺时针
             // Corners 0, 1 and 2 are bottom-left, top-left and top-right. Their screen positions
             // give the read rectangle.
             Vector2 rectPos = new Vector2(Camera.main.WorldToScreenPoint(corners[0]).x, Camera.main.WorldToScreenPoint(corners[0]).y);//面板左下角在屏幕坐标点
             Vector2 rectSize = new Vector2(Camera.main.WorldToScreenPoint(corners[2]).x - Camera.main.WorldToScreenPoint(corners[0]).x, Camera.main.WorldToScreenPoint(corners[1]).y - Camera.main.WorldToScreenPoint(corners[0]).y);
             rect.position = rectPos;
             rect.size = rectSize;
-            Texture2D tex = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, true); ;
+            Texture2D tex = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, true);
             tex.ReadPixels(rect, 0, 0, false);
             tex.Apply();
 
@@ -1159,12 +1159,12 @@ namespace DigitalColoring
             yield return new WaitForEndOfFrame();
             var rect = new Rect();
             Vector3[] corners = new Vector3[4];
-            (coloringBoard.transform as RectTransform).GetWorldCorners(corners);//世界坐标 左下 左上 右上 右下 顺时针
+            (coloringBoard as RectTransform).GetWorldCorners(corners);//世界坐标 左下 左上 右上 右下 顺时针
             Vector2 rectPos = new Vector2(Camera.main.WorldToScreenPoint(corners[0]).x, Camera.main.WorldToScreenPoint(corners[0]).y);//面板左下角在屏幕坐标点
             Vector2 rectSize = new Vector2(Camera.main.WorldToScreenPoint(corners[2]).x - Camera.main.WorldToScreenPoint(corners[0]).x, Camera.main.WorldToScreenPoint(corners[1]).y - Camera.main.WorldToScreenPoint(corners[0]).y);
             rect.position = rectPos;
             rect.size = rectSize;
-            Texture2D tex = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, true); ;
+            Texture2D tex = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, true);
             tex.ReadPixels(rect, 0, 0, false);
             tex.Apply();
 
@@ -1334,7 +1334,7 @@ namespace DigitalColoring
             RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").transform as RectTransform, eventData.position, Camera.main, out pos);
 
             //设置拖拽后会超出Mask裁剪范围
-            var clamper = (coloringBoard as RectTransform).sizeDelta.x * ((coloringBoard as RectTransform).transform.localScale.x - 1) / 2;
+            var clamper = (coloringBoard as RectTransform).sizeDelta.x * (coloringBoard.localScale.x - 1) / 2;
             (coloringBoard as RectTransform).anchoredPosition = new Vector2(Mathf.Clamp((oneFingerDragOffset + pos).x, -clamper, clamper), Mathf.Clamp((oneFingerDragOffset + pos).y, -clamper, clamper));
         }
 

@@ -98,7 +98,7 @@ namespace DigitalColoring
                 globalControl.UnSpawn(go_textureItem);
 
                 //All Panel
-                Vector2 textureItemAnchoredPosition_All = new Vector2(0 + 280 + (count % 2) * (500 + 20), -(280 + (count / 2) * (500 + 20)));
+                Vector2 textureItemAnchoredPosition_All = new Vector2(0 + 280 + (count % 2) * (TextureItem.all_Size + TextureItem.all_Spacing), -(280 + (count / 2) * (TextureItem.all_Size + TextureItem.all_Spacing)));
                 GameObject go_textureItem_All = globalControl.Spawn("SelectionPrefabs/item_Texture", album.All_Scroll_AlbumChildren.content);
                 (go_textureItem_All.transform as RectTransform).anchorMin = TextureItem.all_anchors;
                 (go_textureItem_All.transform as RectTransform).anchorMax = TextureItem.all_anchors;
@@ -110,14 +110,14 @@ namespace DigitalColoring
                 textureItem.SetTextureItemPosition(textureItemAnchoredPosition, textureItemLocalPosition, textureItemAnchoredPosition_All, textureItemLocalPosition_All);
             }
             // Width is 40 + n*430 - 30, e.g. 5 items give 2160.
-            album.Main_Scroll_AlbumChildren.content.sizeDelta = new Vector2(40 + (album.Dict_TextureItem.Count) * (400 + 30) - 30, album.Main_Scroll_AlbumChildren.content.sizeDelta.y);
+            album.Main_Scroll_AlbumChildren.content.sizeDelta = new Vector2(40 + (album.Dict_TextureItem.Count) * (TextureItem.main_Size + TextureItem.main_Spacing) - TextureItem.main_Spacing, album.Main_Scroll_AlbumChildren.content.sizeDelta.y);
 
             // Row count is rounded up: 5 items make 3 rows, so the height is 60 + 3*520 - 20 =
             // 1600.
             album.All_Scroll_AlbumChildren.content.sizeDelta = new Vector2(album.All_Scroll_AlbumChildren.content.sizeDelta.x,
                 (album.Dict_TextureItem.Count % 2 != 0) ?
-                60 + ((album.Dict_TextureItem.Count / 2) + 1) * (500 + 20) - 20 :
-                60 + ((album.Dict_TextureItem.Count / 2)) * (500 + 20) - 20);
+                60 + ((album.Dict_TextureItem.Count / 2) + 1) * (TextureItem.all_Size + TextureItem.all_Spacing) - TextureItem.all_Spacing :
+                60 + ((album.Dict_TextureItem.Count / 2)) * (TextureItem.all_Size + TextureItem.all_Spacing) - TextureItem.all_Spacing);
         }
 
         public TextureInfo ParseTextureInfo(string json)

@@ -475,7 +475,7 @@ namespace DigitalColoring
             // between rows. An odd count rounds up to a full row. For example, 3 or 4 items both
             // give 60 + 2 * 500 + 1 * 20 = 1080. A count of zero never gets here, because the
             // early return above handles it.
-            panel_Main_Scroll_HistoricalAlbum.content.sizeDelta = new Vector2(panel_Main_Scroll_HistoricalAlbum.content.sizeDelta.x, index % 2 == 0 ? 60 + (index / 2) * 500 + (index / 2 - 1) * 20 : 60 + (index / 2 + 1) * 500 + (index / 2 + 1 - 1) * 20);
+            panel_Main_Scroll_HistoricalAlbum.content.sizeDelta = new Vector2(panel_Main_Scroll_HistoricalAlbum.content.sizeDelta.x, index % 2 == 0 ? 60 + (index / 2) * HistoricalTextureItem.size + (index / 2 - 1) * HistoricalTextureItem.spacing : 60 + (index / 2 + 1) * HistoricalTextureItem.size + (index / 2 + 1 - 1) * HistoricalTextureItem.spacing);
             return;
         }
 

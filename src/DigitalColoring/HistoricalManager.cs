@@ -274,12 +274,12 @@ namespace DigitalColoring
         /// </summary>
         public void DeleteHistoricalObject(string textureInfoName)
         {
-            string val = string.Format("{0}/Historical/Json/{1}", Application.persistentDataPath, textureInfoName);
-            string valMd5 = GetMd5String(val);
-            string valMd5Path = string.Format("{0}/Historical/Json/{1}", Application.persistentDataPath, valMd5);
-            if (System.IO.File.Exists(valMd5Path))
+            string jsonFullName = string.Format("{0}/Historical/Json/{1}", Application.persistentDataPath, textureInfoName);
+            string jsonMd5 = GetMd5String(jsonFullName);
+            string jsonMd5Path = string.Format("{0}/Historical/Json/{1}", Application.persistentDataPath, jsonMd5);
+            if (System.IO.File.Exists(jsonMd5Path))
             {
-                System.IO.File.Delete(valMd5Path);
+                System.IO.File.Delete(jsonMd5Path);
             }
 
             string pic = string.Format("{0}/Historical/Picture/{1}", Application.persistentDataPath, textureInfoName);

@@ -73,14 +73,14 @@ namespace DigitalColoring
         /// <returns></returns>
         public DateTime GetTextureItemDate(string textureInfoName)
         {
-            string textureItemDataStr = string.Format(textureItemDateKey, textureInfoName);
-            if (!PlayerPrefs.HasKey(textureItemDataStr))
+            string textureItemDateStr = string.Format(textureItemDateKey, textureInfoName);
+            if (!PlayerPrefs.HasKey(textureItemDateStr))
             {
                 // Like the launch date, this is set on the first query for the name, not when the
                 // item is created.
-                PlayerPrefs.SetString(textureItemDataStr, DateTime.Now.ToString(CultureInfo.InvariantCulture));
+                PlayerPrefs.SetString(textureItemDateStr, DateTime.Now.ToString(CultureInfo.InvariantCulture));
             }
-            return Convert.ToDateTime(PlayerPrefs.GetString(textureItemDataStr), CultureInfo.InvariantCulture);
+            return Convert.ToDateTime(PlayerPrefs.GetString(textureItemDateStr), CultureInfo.InvariantCulture);
         }
 
     }
